@@ -5,9 +5,9 @@ using System.Windows.Media.Animation;
 
 namespace WebAxsW.Controls
 {
-		public class ControlHelper
+		public static class ControlHelper
 		{
-				public static T FindChild<T>(DependencyObject o) where T : DependencyObject
+				public static T FindChild<T>(this DependencyObject o) where T : DependencyObject
 				{
 						if (o == null) {
 								return null;

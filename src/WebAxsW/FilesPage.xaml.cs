@@ -14,7 +14,6 @@ using WebAxsW.Models;
 using WebAxsW.ViewModels;
 using WebAxsW.Net;
 using WebAxsW.Controls;
-using WebAxsW.Converters;
 using Microsoft.Phone.Tasks;
 
 namespace WebAxsW

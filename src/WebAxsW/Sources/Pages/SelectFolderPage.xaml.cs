@@ -59,7 +59,7 @@ namespace WebAxsW
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
-            Language = System.Windows.Markup.XmlLanguage.GetLanguage(Resources.AppResources.PROPERTY_LANGUAGE);
+            Language = System.Windows.Markup.XmlLanguage.GetLanguage(AppResources.PROPERTY_LANGUAGE);
             IsEnabled = true;
 
             // バックキーキャンセルの初期化
@@ -76,12 +76,12 @@ namespace WebAxsW
             if (_isFirst)
             {
                 var upButton = ApplicationBar.Buttons[0] as ApplicationBarIconButton;
-                upButton.Text = Resources.AppResources.BUTTON_UP;
+                upButton.Text = AppResources.BUTTON_UP;
                 var pasteButton = ApplicationBar.Buttons[1] as ApplicationBarIconButton;
-                pasteButton.Text = Resources.AppResources.BUTTON_PASTE;
+                pasteButton.Text = AppResources.BUTTON_PASTE;
                 pasteButton.IsEnabled = false;
                 var cancelButton = ApplicationBar.Buttons[2] as ApplicationBarIconButton;
-                cancelButton.Text = Resources.AppResources.BUTTON_CANCEL;
+                cancelButton.Text = AppResources.BUTTON_CANCEL;
 
                 var param = NavigationContext.QueryString;
                 _srcIndex = int.Parse(param["index"]);
@@ -401,9 +401,9 @@ namespace WebAxsW
         private void UpdateApplicationBar()
         {
             var upButton = ApplicationBar.Buttons[0] as ApplicationBarIconButton;
-            upButton.Text = Resources.AppResources.BUTTON_UP;
+            upButton.Text = AppResources.BUTTON_UP;
             var pasteButton = ApplicationBar.Buttons[1] as ApplicationBarIconButton;
-            pasteButton.Text = Resources.AppResources.BUTTON_PASTE;
+            pasteButton.Text = AppResources.BUTTON_PASTE;
 
             if (_currentIndex == 0)
             {

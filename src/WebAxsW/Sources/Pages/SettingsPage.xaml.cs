@@ -28,7 +28,7 @@ namespace WebAxsW
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
-            Language = System.Windows.Markup.XmlLanguage.GetLanguage(Resources.AppResources.PROPERTY_LANGUAGE);
+            Language = System.Windows.Markup.XmlLanguage.GetLanguage(global::WebAxsW.Resources.AppResources.PROPERTY_LANGUAGE);
             IsEnabled = true;
 
             // バックキーキャンセルの初期化
@@ -44,16 +44,16 @@ namespace WebAxsW
             {
                 foreach (int arg in App.Model.Config.SettingInfo.SlideShowIntervals)
                 {
-                    string item = arg.ToString() + Resources.AppResources.UNIT_SLIDESHOWINTERVAL;
+                    string item = arg.ToString() + global::WebAxsW.Resources.AppResources.UNIT_SLIDESHOWINTERVAL;
                     SlideShowIntervalPicker.Items.Add(item);
                 }
 
                 foreach (int arg in App.Model.Config.SettingInfo.FileSizeLimits)
                 {
-                    string item = arg.ToString() + Resources.AppResources.UNIT_FILESIZELIMIT;
+                    string item = arg.ToString() + global::WebAxsW.Resources.AppResources.UNIT_FILESIZELIMIT;
                     FileSizeLimitPicker.Items.Add(item);
                 }
-                FileSizeLimitPicker.Items.Add(Resources.AppResources.OPTION_NOLIMIT);
+                FileSizeLimitPicker.Items.Add(global::WebAxsW.Resources.AppResources.OPTION_NOLIMIT);
 
                 _isFirst = false;
             }
@@ -120,7 +120,7 @@ namespace WebAxsW
                 {
                     _webBrowserTask = new WebBrowserTask();
                 }
-                _webBrowserTask.URL = Resources.AppResources.URL_HELP;
+                _webBrowserTask.URL = global::WebAxsW.Resources.AppResources.URL_HELP;
                 _webBrowserTask.Show();
             }
             catch (System.Exception)

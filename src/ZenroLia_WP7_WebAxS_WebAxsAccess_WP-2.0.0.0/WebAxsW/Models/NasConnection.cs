@@ -503,7 +503,7 @@ namespace WebAxsW.Models
             WebAxsUserConfigCommand cmd = (WebAxsUserConfigCommand)command.InnerCommand;
 
             // LAN側からの取得のみリダイレクト後のURLを取得する
-            if (_nasInfo.AccessType != WebAxsAccessType.Lan)
+            if (_nasInfo.AccessType != NasInfoItemViewModel.NasAccessType.BuffaloNas)
             {
                 return true;
             }

@@ -1,0 +1,13 @@
+// Stand-in for the WP8 SDK's keyboard input of System.Windows.Input (Silverlight for WP): Key, KeyEventArgs.
+namespace System.Windows.Input
+{
+    public delegate void KeyEventHandler(object sender, KeyEventArgs e);
+
+    public enum Key { None = 0, Enter = 3 }
+
+    public sealed class KeyEventArgs : RoutedEventArgs
+    {
+        public KeyEventArgs(Key key) { Key = key; }
+        public Key Key { get; private set; }
+    }
+}
