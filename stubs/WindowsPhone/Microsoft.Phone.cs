@@ -71,7 +71,8 @@ namespace Microsoft.Phone.Controls
 
     public class PivotItem : ContentControl
     {
-        public object Header { get; set; }
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(PivotItem), null);
+        public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
     }
 
     /// <summary>Keeps the page it was given; SaveToString hands it back.</summary>

@@ -62,7 +62,7 @@ namespace System.Windows.Controls
 
         internal override IEnumerable<DependencyObject> VisualChildren
         {
-            get { return Content is UIElement ? new[] { (DependencyObject)Content } : Enumerable.Empty<DependencyObject>(); }
+            get { var shown = Present(Content, ContentTemplate); return shown != null ? new[] { (DependencyObject)shown } : Enumerable.Empty<DependencyObject>(); }
         }
     }
 
@@ -190,7 +190,18 @@ namespace System.Windows.Controls
 
         public ItemCollection Items { get; private set; }
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
-        public DataTemplate ItemTemplate { get; set; }
+        private DataTemplate _itemTemplate;
+
+        /// <summary>Each item (not its own container) is shown through it; setting it re-prepares the containers.</summary>
+        public DataTemplate ItemTemplate
+        {
+            get { return _itemTemplate; }
+            set
+            {
+                _itemTemplate = value;
+                foreach (var item in _containers.Keys.ToList()) if (_containers[item] != item) PrepareContainerForItemOverride(_containers[item], item);
+            }
+        }
         public ItemContainerGenerator ItemContainerGenerator { get; private set; }
 
         /// <summary>The panel that holds the item containers, in item order.</summary>
@@ -288,7 +299,7 @@ namespace System.Windows.Controls
 
         internal override IEnumerable<DependencyObject> VisualChildren
         {
-            get { return Content is UIElement ? new[] { (DependencyObject)Content } : Enumerable.Empty<DependencyObject>(); }
+            get { var shown = Present(Content, ContentTemplate); return shown != null ? new[] { (DependencyObject)shown } : Enumerable.Empty<DependencyObject>(); }
         }
     }
 

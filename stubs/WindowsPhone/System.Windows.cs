@@ -190,8 +190,15 @@ namespace System.Windows
         /// <summary>The x:Name scope the XAML loader fills on the root it loads; FindName looks up the nearest one.</summary>
         internal Dictionary<string, object> NameScope { get; set; }
 
+        private DependencyObject _parent;
+        private UIElement _presented;
+        private object _presentedFor;
+        private DataTemplate _presentedWith;
+
         public string Name { get; set; }
-        public DependencyObject Parent { get; internal set; }
+
+        /// <summary>Setting the parent re-reads the bindings below that follow the inherited DataContext.</summary>
+        public DependencyObject Parent { get { return _parent; } internal set { _parent = value; OnInheritedChanged(); } }
 
         /// <summary>Inherited: an element without its own DataContext has its parent's.</summary>
         public object DataContext
@@ -226,6 +233,9 @@ namespace System.Windows
         internal override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
+            BindingExpression binding;
+            if (_bindings.TryGetValue(e.Property, out binding)) binding.TargetChanged();
+            if (e.Property == DataContextProperty) OnInheritedChanged();
             if ((e.Property == WidthProperty || e.Property == HeightProperty) && SizeChanged != null) SizeChanged(this, new SizeChangedEventArgs());
         }
 
@@ -243,6 +253,7 @@ namespace System.Windows
         {
             var expression = new BindingExpression(this, dp, binding);
             _bindings[dp] = expression;
+            expression.Activate();
             return expression;
         }
 
@@ -253,6 +264,32 @@ namespace System.Windows
         }
 
         public virtual void OnApplyTemplate() { }
+
+        /// <summary>The DataContext or the parent changed: the bindings here and below (down to a local DataContext) re-read their source.</summary>
+        internal void OnInheritedChanged()
+        {
+            foreach (var binding in _bindings.Values.Where(b => b.FollowsTree).ToList()) binding.Activate();
+            foreach (var child in VisualChildren.OfType<FrameworkElement>())
+                if (child.ReadLocalValue(DataContextProperty) == DependencyProperty.UnsetValue) child.OnInheritedChanged();
+        }
+
+        /// <summary>
+        /// What a content holder shows: an element as it is; other content through its template (built once per
+        /// content, the content as the built element's DataContext), or as a TextBlock with its text.
+        /// </summary>
+        internal UIElement Present(object content, DataTemplate template)
+        {
+            if (content == null || content is UIElement) return (UIElement)content;
+            if (_presented == null || !Equals(_presentedFor, content) || _presentedWith != template)
+            {
+                _presentedFor = content;
+                _presentedWith = template;
+                _presented = template != null ? template.LoadContent() as UIElement : new System.Windows.Controls.TextBlock { Text = content.ToString() };
+                if (template != null && _presented is FrameworkElement) ((FrameworkElement)_presented).DataContext = content;
+                Adopt(_presented);
+            }
+            return _presented;
+        }
 
         protected virtual Size MeasureOverride(Size availableSize) { return new Size(0, 0); }
 
@@ -289,8 +326,8 @@ namespace System.Windows
         public List<object> ApplicationLifetimeObjects { get; } = new List<object>();
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
-        /// <summary>Loads the embedded XAML a "/Assembly;component/Page.xaml" URI names into the component (the XAML loader, to come).</summary>
-        public static void LoadComponent(object component, Uri resourceLocator) { }
+        /// <summary>Loads the embedded XAML a "/Assembly;component/Page.xaml" URI names onto the component (Markup.XamlLoader).</summary>
+        public static void LoadComponent(object component, Uri resourceLocator) { Markup.XamlLoader.Load(component, resourceLocator); }
 
         /// <summary>For the host: an exception the app did not handle, offered to the app's handler; true when handled.</summary>
         public bool RaiseUnhandledException(Exception ex)

@@ -16,7 +16,8 @@ namespace Microsoft.Phone.Controls
             new PropertyMetadata(false, (d, e) => ((ToggleSwitch)d).OnIsCheckedChanged((bool?)e.NewValue)));
 
         public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
-        public object Header { get; set; }
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ToggleSwitch), null);
+        public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
         public event EventHandler<RoutedEventArgs> Checked;
         public event EventHandler<RoutedEventArgs> Unchecked;
 
@@ -31,7 +32,8 @@ namespace Microsoft.Phone.Controls
     public class ListPicker : Selector
     {
         public ListPickerMode ListPickerMode { get; set; }
-        public object Header { get; set; }
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ListPicker), null);
+        public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
 
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
