@@ -57,6 +57,8 @@ namespace WebAxsW
             // 回転時の演出を初期化する
             _rotateTransitionExec.NavigatedTo();
 
+            _isDisconnecting = false;
+
             IDictionary<string, object> state = PhoneApplicationService.Current.State;
 
             if (_isFirst == true)

@@ -158,6 +158,8 @@ namespace WebAxsW
 
             _rotateTransitionExec.NavigatedTo();
 
+            _isDisconnecting = false;
+
             // 状態を保存するのにphoneappservicestateを利用可能
             var stateOean = PhoneApplicationService.Current.State;
 

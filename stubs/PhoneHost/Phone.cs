@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Navigation;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -40,8 +39,6 @@ namespace PhoneHost
     public sealed class Phone : IDisposable
     {
         const string Commands = "tap NAME|TEXT, text NAME VALUE, switch NAME on|off, pick NAME INDEX, select NAME INDEX..., move NAME FROM TO, back, flick left|right, ok, cancel, deactivate, activate, quit";
-        static readonly DependencyProperty ListenerProperty = (DependencyProperty)typeof(GestureService)
-            .GetField("GestureListenerProperty", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         static readonly object Gate = new object();
         static readonly Stopwatch Clock = Stopwatch.StartNew();
         static Thread _ui;
@@ -87,7 +84,7 @@ namespace PhoneHost
                 // A launcher takes the foreground: the app is deactivated once the work at hand is done; back returns.
                 lock (Shown) Shown.Add(s);
                 Tell("shown: " + s);
-                Post(() => Deactivate(Page));
+                Post(Deactivate);
             };
             _closed = _background = false;
             Post(() =>
@@ -199,7 +196,6 @@ namespace PhoneHost
         static void Loop()
         {
             var dispatcher = Host.Dispatcher;
-            var woke = false;
             while (true)
             {
                 _busy = true;
@@ -212,8 +208,7 @@ namespace PhoneHost
                     Interlocked.Exchange(ref _lastWork, Clock.ElapsedMilliseconds);
                 }
                 _busy = false;
-                if (!ran && woke) Thread.Sleep(10);   // woken with nothing queued: don't spin
-                woke = !ran && dispatcher.WaitForWork(TimeSpan.FromMilliseconds(100));
+                if (!ran) dispatcher.WaitForWork(TimeSpan.FromMilliseconds(100));
             }
         }
 
@@ -290,7 +285,7 @@ namespace PhoneHost
                     Find<ReorderListBox.ReorderListBox>(name).RaiseDragReorder(to[0], to[1]);
                     break;
                 case "back":
-                    if (_background) { Activate(page); break; }
+                    if (_background) { Activate(); break; }
                     if (Frame.RaiseBackKeyPress()) break;
                     if (Service != null) Service.RaiseClosing();
                     _closed = true;
@@ -300,10 +295,10 @@ namespace PhoneHost
                     if (listener == null) throw new Refused("nothing to flick on this page");
                     listener.RaiseFlick(name == "left" ? -2000 : 2000, 0);
                     break;
-                case "deactivate": Deactivate(page); break;
+                case "deactivate": Deactivate(); break;
                 case "activate":
                     if (!_background) throw new Refused("the app is not in the background");
-                    Activate(page);
+                    Activate();
                     break;
                 default: throw new Refused("commands: " + Commands);
             }
@@ -311,22 +306,20 @@ namespace PhoneHost
 
         /// <summary>Another app takes the foreground (fast application switching, the phone's default): the page is
         /// navigated from, to the other app, and Deactivated raised; the app stays in memory.</summary>
-        void Deactivate(Page page)
+        void Deactivate()
         {
             if (_background) return;
-            var away = new Uri("app://external/");
-            Navigation(page, "NavigatingFrom", new NavigatingCancelEventArgs(away));
-            Navigation(page, "NavigatedFrom", new NavigationEventArgs(null, away));
+            Frame.RaiseNavigatedAway(new Uri("app://external/"));
             if (Service != null) Service.RaiseDeactivated();
             _background = true;
         }
 
         /// <summary>Back to the app: Activated raised, the same page navigated to again.</summary>
-        void Activate(Page page)
+        void Activate()
         {
             _background = false;
             if (Service != null) Service.RaiseActivated();
-            Navigation(page, "NavigatedTo", new NavigationEventArgs(page, Frame.Source));
+            Frame.RaiseNavigatedBack();
             Interlocked.Exchange(ref _navigated, Clock.ElapsedMilliseconds);
         }
 
@@ -370,13 +363,7 @@ namespace PhoneHost
                 if (e is Control && !((Control)e).IsEnabled) throw new Refused(name + " is disabled");
         }
 
-        /// <summary>The page's internal navigation steps, as the frame calls them (the phone calls them on switching apps).</summary>
-        static void Navigation(Page page, string step, object e)
-        {
-            typeof(Page).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new[] { e });
-        }
-
-        static GestureListener Listener(DependencyObject o) { return o.ReadLocalValue(ListenerProperty) as GestureListener; }
+        static GestureListener Listener(DependencyObject o) { return o.ReadLocalValue(GestureService.GestureListenerProperty) as GestureListener; }
 
         /// <summary>The shown elements under o (Visibility up the tree; of a pivot, the selected item only).</summary>
         static IEnumerable<DependencyObject> Tree(DependencyObject o)

@@ -89,7 +89,10 @@ namespace WebAccess
                 HttpListenerContext context;
                 try { context = _listener.GetContext(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Serve(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { Serve(context); } catch (Exception) { }   // stopped (Stop) or the client gone while answering
+                });
             }
         }
 
@@ -134,11 +137,11 @@ namespace WebAccess
             {
                 // share URL: redirects to where the bytes are served
                 SharedFile(segs[1]);
-                Redirect(response, BaseUrl + "axs-file/" + string.Join("/", segs.Skip(1)));
+                Redirect(response, BaseUrl + "dl/" + string.Join("/", segs)); // still .../axs/<key>/<name>, as the app expects
             }
-            else if (segs.Length >= 2 && segs[0] == "axs-file")
+            else if (segs.Length >= 3 && segs[0] == "dl")
             {
-                var path = SharedFile(segs[1]);
+                var path = SharedFile(segs[2]);
                 Bytes(response, File.ReadAllBytes(path), ContentType(path), request.HttpMethod == "HEAD");
             }
             else if (segs.Length >= 2 && segs[1] == "rpc")

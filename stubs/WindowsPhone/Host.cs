@@ -7,7 +7,7 @@ namespace System.Windows
     /// The host (stubs/PhoneHost, or a test) plugs in here: it answers message boxes, is handed what launchers show,
     /// and runs the one UI queue (Dispatcher.RunPending / WaitForWork) on its own thread. The rest it reaches through
     /// the "Raise..." members: navigation and the back key on Application.Current.RootVisual (the PhoneApplicationFrame:
-    /// Navigate, RaiseBackKeyPress), taps (ButtonBase / ApplicationBarMenuItem.RaiseClick, GestureListener.RaiseTap,
+    /// Navigate, RaiseBackKeyPress, RaiseNavigatedAway/Back on switching apps), taps (ButtonBase / ApplicationBarMenuItem.RaiseClick, GestureListener.RaiseTap,
     /// RaiseFlick), keys (UIElement.RaiseKeyDown), the lifecycle (PhoneApplicationService.RaiseLaunching ...).
     /// </summary>
     public static class Host

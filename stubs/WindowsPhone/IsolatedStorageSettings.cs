@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Windows;
 using System.Xml.Linq;
 
 namespace System.IO.IsolatedStorage
@@ -15,10 +16,16 @@ namespace System.IO.IsolatedStorage
         private const string FileName = "__ApplicationSettings";
         private static IsolatedStorageSettings _applicationSettings;
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private readonly Application _application = Application.Current;
 
+        /// <summary>The running app's settings: a new start of the app (a new Application) reads the store anew.</summary>
         public static IsolatedStorageSettings ApplicationSettings
         {
-            get { return _applicationSettings ?? (_applicationSettings = new IsolatedStorageSettings()); }
+            get
+            {
+                if (_applicationSettings == null || _applicationSettings._application != Application.Current) _applicationSettings = new IsolatedStorageSettings();
+                return _applicationSettings;
+            }
         }
 
         private IsolatedStorageSettings()

@@ -55,6 +55,22 @@ namespace Microsoft.Phone.Controls
             GoBack();
             return true;
         }
+
+        /// <summary>For the host: another app takes the foreground (app switching); the page is navigated from, to it.</summary>
+        public void RaiseNavigatedAway(Uri uri)
+        {
+            var page = Content as Page;
+            if (page == null) return;
+            page.NavigatingFrom(new NavigatingCancelEventArgs(uri));
+            page.NavigatedFrom(new NavigationEventArgs(null, uri));
+        }
+
+        /// <summary>For the host: back to the app; the same page is navigated to again.</summary>
+        public void RaiseNavigatedBack()
+        {
+            var page = Content as Page;
+            if (page != null) page.NavigatedTo(new NavigationEventArgs(page, Source));
+        }
     }
 
     /// <summary>The items are PivotItems; the first is selected as soon as there is one.</summary>

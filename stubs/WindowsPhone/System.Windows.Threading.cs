@@ -1,5 +1,5 @@
 // Stand-in for the WP8 SDK's System.Windows.Threading: the UI thread's Dispatcher (a queue the host runs) and DispatcherTimer.
-using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace System.Windows.Threading
@@ -7,13 +7,15 @@ namespace System.Windows.Threading
     /// <summary>One UI thread: BeginInvoke queues work from any thread; the host runs it with RunPending.</summary>
     public class Dispatcher
     {
-        private readonly ConcurrentQueue<Action> _queue = new ConcurrentQueue<Action>();
-        private readonly SemaphoreSlim _signal = new SemaphoreSlim(0);
+        private readonly Queue<Action> _queue = new Queue<Action>();
 
         public void BeginInvoke(Action a)
         {
-            _queue.Enqueue(a);
-            _signal.Release();
+            lock (_queue)
+            {
+                _queue.Enqueue(a);
+                Monitor.PulseAll(_queue);
+            }
         }
 
         public void BeginInvoke(Delegate d, params object[] args) { BeginInvoke(() => d.DynamicInvoke(args)); }
@@ -22,23 +24,23 @@ namespace System.Windows.Threading
         public bool RunPending()
         {
             bool ran = false;
-            Action a;
-            while (_queue.TryDequeue(out a))
+            while (true)
             {
-                _signal.Wait(0);
+                Action a;
+                lock (_queue)
+                {
+                    if (_queue.Count == 0) return ran;
+                    a = _queue.Dequeue();
+                }
                 a();
                 ran = true;
             }
-            return ran;
         }
 
         /// <summary>For the host: waits until work is queued (a web answer, a timer tick) or the time is up.</summary>
         public bool WaitForWork(TimeSpan timeout)
         {
-            if (!_queue.IsEmpty) return true;
-            if (!_signal.Wait(timeout)) return false;
-            _signal.Release();
-            return true;
+            lock (_queue) return _queue.Count > 0 || Monitor.Wait(_queue, timeout);
         }
     }
 

@@ -171,7 +171,7 @@ namespace Microsoft.Phone.Controls
 
     public static class GestureService
     {
-        private static readonly DependencyProperty GestureListenerProperty = DependencyProperty.RegisterAttached("GestureListener", typeof(GestureListener), typeof(GestureService), null);
+        public static readonly DependencyProperty GestureListenerProperty = DependencyProperty.RegisterAttached("GestureListener", typeof(GestureListener), typeof(GestureService), null);
 
         public static GestureListener GetGestureListener(DependencyObject obj)
         {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
-using WebAccess;
 using WebAxsW.Models;
 using WebAxsW.Resources;
 using WebAxsW.ViewModels;
@@ -13,44 +12,34 @@ using Xunit;
 namespace WebAxsW.Tests
 {
     // NasConnection called as the pages call it (X_GetCommand, NasConnectionFinished, X_Execute, Command_Finished)
-    // against the stand-in NAS, started per test on a free loopback port over a folder laid out here:
-    // shares photos (zeta/, beach.jpg, notes.txt, .hidden) and music, and the dot-share .sys.
+    // against the stand-in NAS of NasFolder, started per test.
     public class NasConnectionTests : IDisposable
     {
-        const string Name = "mynas";
-        static readonly byte[] Picture = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 }; // the stand-in renders nothing: any bytes do
-        static readonly DateTime NotesTime = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        const string Name = NasFolder.Name;
+        static readonly byte[] Picture = NasFolder.Picture;
+        static readonly DateTime NotesTime = NasFolder.NotesTime;
 
-        readonly string _root = Path.Combine(Path.GetTempPath(), "webaxs-nas-" + Guid.NewGuid().ToString("N"));
-        readonly WebAxsServer _server = new WebAxsServer();
+        readonly NasFolder _nasFolder = new NasFolder();
         readonly string _baseUrl;
-        readonly string _buffaloNasUrl = App.Model.Config.ConnectionInfo.BuffaloNasUrl;
         NasInfoItemViewModel _nas;
         NasConnection _conn;
 
         public NasConnectionTests()
         {
-            Directory.CreateDirectory(Path.Combine(_root, "photos", "zeta"));
-            Directory.CreateDirectory(Path.Combine(_root, "music"));
-            Directory.CreateDirectory(Path.Combine(_root, ".sys"));
-            File.WriteAllBytes(Path.Combine(_root, "photos", "beach.jpg"), Picture);
-            File.WriteAllText(Path.Combine(_root, "photos", "notes.txt"), "hello");
-            File.SetLastWriteTimeUtc(Path.Combine(_root, "photos", "notes.txt"), NotesTime);
-            File.WriteAllText(Path.Combine(_root, "photos", ".hidden"), "x");
-            _baseUrl = _server.Start(_root, new Dictionary<string, string> { { "admin", "secret" } }, Name);
-            App.Model.Config.ConnectionInfo.BuffaloNasUrl = _baseUrl;
+            _baseUrl = _nasFolder.BaseUrl;
         }
 
         public void Dispose()
         {
             if (_conn != null)
+            {
+                _conn.WaitDisconnected();   // as the pages do: the last handler removes its command after NasConnectionFinished
                 _conn.Dispose();
-            _server.Stop();
-            App.Model.Config.ConnectionInfo.BuffaloNasUrl = _buffaloNasUrl;
-            Directory.Delete(_root, true);
+            }
+            _nasFolder.Dispose();
         }
 
-        string Local(string path) { return _root + path; }
+        string Local(string path) { return _nasFolder.Local(path); }
 
         /// <summary>Gets a command, subscribes, executes, waits for NasConnectionFinished, then Command_Finished.</summary>
         NasConnectionEventArgs Run(Func<NasConnectionCommand> get, Action<NasConnectionCommand> execute)
@@ -70,7 +59,7 @@ namespace WebAxsW.Tests
         /// <summary>The NAS entry by its BuffaloNAS.com name, and its confirmation (user_config) through the name service.</summary>
         NasConnectionEventArgs Connect(string name = Name)
         {
-            _nas = new NasInfoItemViewModel { NasName = "Home", AccessInfo = name };
+            _nas = NasFolder.Entry(name);
             _conn = new NasConnection(_nas);
             return Run(_conn.Confirmation_GetCommand, _conn.Confirmation_Execute);
         }
@@ -79,7 +68,7 @@ namespace WebAxsW.Tests
         NasConnectionEventArgs Login(string password)
         {
             NasConnectionCommand command = null;
-            var e = Run(() => command = _conn.Login_GetCommand(), c => _conn.Login_Execute(c, "admin", password));
+            var e = Run(() => command = _conn.Login_GetCommand(), c => _conn.Login_Execute(c, NasFolder.User, password));
             if (e.Succeeded && command.InnerCommand.Cookies != null)
                 _nas.SessionCookie = command.InnerCommand.Cookies["webaxs_session"];
             return e;
