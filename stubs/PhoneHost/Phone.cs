@@ -232,7 +232,7 @@ namespace PhoneHost
         void Unhandled(Exception ex)
         {
             if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-            if (Application.Current != null && Application.Current.RaiseUnhandledException(ex)) return;
+            if (Application.Current != null) Application.Current.RaiseUnhandledException();
             lock (Errors) Errors.Add(ex);
             var at = (ex.StackTrace ?? "").Split('\n').Take(2).Select(s => s.Trim());
             Tell("unhandled " + ex.GetType().Name + ": " + ex.Message + " " + string.Join(" ", at));
@@ -309,7 +309,7 @@ namespace PhoneHost
         void Deactivate()
         {
             if (_background) return;
-            Frame.RaiseNavigatedAway(new Uri("app://external/"));
+            Frame.RaiseNavigatedAway();
             if (Service != null) Service.RaiseDeactivated();
             _background = true;
         }

@@ -8,7 +8,7 @@ namespace System.Windows
     /// and runs the one UI queue (Dispatcher.RunPending / WaitForWork) on its own thread. The rest it reaches through
     /// the "Raise..." members: navigation and the back key on Application.Current.RootVisual (the PhoneApplicationFrame:
     /// Navigate, RaiseBackKeyPress, RaiseNavigatedAway/Back on switching apps), taps (ButtonBase / ApplicationBarMenuItem.RaiseClick, GestureListener.RaiseTap,
-    /// RaiseFlick), keys (UIElement.RaiseKeyDown), the lifecycle (PhoneApplicationService.RaiseLaunching ...).
+    /// RaiseFlick), the lifecycle (PhoneApplicationService.RaiseLaunching ...).
     /// </summary>
     public static class Host
     {

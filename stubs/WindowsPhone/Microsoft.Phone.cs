@@ -11,12 +11,11 @@ using Microsoft.Phone.Shell;
 
 namespace Microsoft.Phone.Controls
 {
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
+    public enum PageOrientation { Portrait = 1, Landscape = 2, PortraitUp = 5, PortraitDown = 9, LandscapeLeft = 18, LandscapeRight = 34 }
     public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
 
     public class OrientationChangedEventArgs : EventArgs
     {
-        public OrientationChangedEventArgs(PageOrientation orientation) { Orientation = orientation; }
         public PageOrientation Orientation { get; private set; }
     }
 
@@ -57,19 +56,19 @@ namespace Microsoft.Phone.Controls
         }
 
         /// <summary>For the host: another app takes the foreground (app switching); the page is navigated from, to it.</summary>
-        public void RaiseNavigatedAway(Uri uri)
+        public void RaiseNavigatedAway()
         {
             var page = Content as Page;
             if (page == null) return;
-            page.NavigatingFrom(new NavigatingCancelEventArgs(uri));
-            page.NavigatedFrom(new NavigationEventArgs(null, uri));
+            page.NavigatingFrom(new NavigatingCancelEventArgs());
+            page.NavigatedFrom(new NavigationEventArgs());
         }
 
         /// <summary>For the host: back to the app; the same page is navigated to again.</summary>
         public void RaiseNavigatedBack()
         {
             var page = Content as Page;
-            if (page != null) page.NavigatedTo(new NavigationEventArgs(page, Source));
+            if (page != null) page.NavigatedTo(new NavigationEventArgs());
         }
     }
 
@@ -78,9 +77,9 @@ namespace Microsoft.Phone.Controls
     {
         public object Title { get; set; }
 
-        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        protected override void OnItemsChanged()
         {
-            base.OnItemsChanged(e);
+            base.OnItemsChanged();
             if (SelectedIndex < 0 && Items.Count > 0) Select(new List<object> { Items[0] }, false);
         }
     }
@@ -141,8 +140,6 @@ namespace Microsoft.Phone.Shell
     public static class SystemTray
     {
         public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.RegisterAttached("IsVisible", typeof(bool), typeof(SystemTray), new PropertyMetadata(true));
-        public static bool GetIsVisible(DependencyObject element) { return (bool)element.GetValue(IsVisibleProperty); }
-        public static void SetIsVisible(DependencyObject element, bool isVisible) { element.SetValue(IsVisibleProperty, isVisible); }
     }
 
     public sealed class LaunchingEventArgs : EventArgs { }
@@ -175,10 +172,9 @@ namespace Microsoft.Phone.Shell
 
 namespace Microsoft.Phone.Tasks
 {
-    public enum MediaLocationType { None, Install, Data }
+    public enum MediaLocationType { None }
 
-    [Flags]
-    public enum MediaPlaybackControls { None = 0, Pause = 1, Stop = 2, Rewind = 4, FastForward = 8, Skip = 16, All = 31 }
+    public enum MediaPlaybackControls { All = 31 }
 
     /// <summary>Launchers hand what they were asked to show to the host (Host.Show).</summary>
     public sealed class EmailComposeTask

@@ -1,6 +1,5 @@
 // Stand-in for the WP8 SDK's System.Windows.Controls.Primitives (Silverlight for Windows Phone): ButtonBase, Selector.
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 
 namespace System.Windows.Controls.Primitives
@@ -18,14 +17,13 @@ namespace System.Windows.Controls.Primitives
 
     /// <summary>
     /// Keeps the selection (SelectedIndex, SelectedItem, each container's IsSelected) in step and raises
-    /// SelectionChanged with the removed and added items.
+    /// SelectionChanged with the added items when it changes.
     /// </summary>
     public class Selector : ItemsControl
     {
         public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(Selector),
             new PropertyMetadata(-1, (d, e) => ((Selector)d).OnSelectedIndexChanged((int)e.NewValue)));
-        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector),
-            new PropertyMetadata(null, (d, e) => ((Selector)d).OnSelectedItemChanged(e.NewValue)));
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector), null);
 
         private bool _syncing;
 
@@ -45,9 +43,9 @@ namespace System.Windows.Controls.Primitives
             if (container != null) container.Owner = this;
         }
 
-        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        protected override void OnItemsChanged()
         {
-            base.OnItemsChanged(e);
+            base.OnItemsChanged();
             if (_syncing) return;
             Select(Selection.Where(Items.Contains).ToList(), true);
         }
@@ -64,11 +62,6 @@ namespace System.Windows.Controls.Primitives
         private void OnSelectedIndexChanged(int index)
         {
             if (!_syncing) Select(index >= 0 && index < Items.Count ? new List<object> { Items[index] } : new List<object>(), true);
-        }
-
-        private void OnSelectedItemChanged(object item)
-        {
-            if (!_syncing) Select(item != null && Items.Contains(item) ? new List<object> { item } : new List<object>(), true);
         }
 
         /// <summary>Makes the selection the given items; the properties follow, then SelectionChanged is raised.</summary>
@@ -94,7 +87,7 @@ namespace System.Windows.Controls.Primitives
                 _syncing = false;
             }
             if (raise && (removed.Count > 0 || added.Count > 0) && SelectionChanged != null)
-                SelectionChanged(this, new SelectionChangedEventArgs(removed, added));
+                SelectionChanged(this, new SelectionChangedEventArgs(added));
         }
     }
 }

@@ -19,9 +19,8 @@ namespace System.Windows.Controls
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public SelectionChangedEventArgs(IList addedItems) { AddedItems = addedItems; }
         public IList AddedItems { get; private set; }
-        public IList RemovedItems { get; private set; }
     }
 
     /// <summary>Children of a panel; each child gets the panel as its parent.</summary>
@@ -30,7 +29,6 @@ namespace System.Windows.Controls
         private readonly FrameworkElement _owner;
         internal UIElementCollection(FrameworkElement owner) { _owner = owner; }
         protected override void InsertItem(int index, UIElement item) { base.InsertItem(index, item); _owner.Adopt(item); }
-        protected override void SetItem(int index, UIElement item) { base.SetItem(index, item); _owner.Adopt(item); }
     }
 
     public class Control : FrameworkElement
@@ -41,15 +39,9 @@ namespace System.Windows.Controls
         public Brush Foreground { get; set; }
         public double FontSize { get; set; }
         public FontFamily FontFamily { get; set; }
-        public ControlTemplate Template { get; set; }
         protected object DefaultStyleKey { get; set; }
 
         public bool Focus() { return true; }
-    }
-
-    public class ControlTemplate : FrameworkTemplate
-    {
-        public Type TargetType { get; set; }
     }
 
     public class ContentControl : Control
@@ -120,7 +112,6 @@ namespace System.Windows.Controls
     public class Canvas : Panel
     {
         public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached("Left", typeof(double), typeof(Canvas), null);
-        public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached("Top", typeof(double), typeof(Canvas), null);
 
         public static double GetLeft(UIElement element) { return (double)element.GetValue(LeftProperty); }
         public static void SetLeft(UIElement element, double length) { element.SetValue(LeftProperty, length); }
@@ -185,7 +176,7 @@ namespace System.Windows.Controls
             ItemsHost = new StackPanel();
             Adopt(ItemsHost);
             ItemContainerGenerator = new ItemContainerGenerator(this);
-            Items.CollectionChanged += (s, e) => OnItemsChanged(e);
+            Items.CollectionChanged += (s, e) => OnItemsChanged();
         }
 
         public ItemCollection Items { get; private set; }
@@ -215,7 +206,7 @@ namespace System.Windows.Controls
             return item != null && _containers.TryGetValue(item, out container) ? container : null;
         }
 
-        protected virtual DependencyObject GetContainerForItemOverride() { return new ContentPresenter(); }
+        protected virtual DependencyObject GetContainerForItemOverride() { return new ContentControl(); }
         protected virtual bool IsItemItsOwnContainerOverride(object item) { return item is UIElement; }
 
         protected virtual void PrepareContainerForItemOverride(DependencyObject element, object item)
@@ -227,16 +218,9 @@ namespace System.Windows.Controls
                 content.ContentTemplate = ItemTemplate;
                 content.Content = item;
             }
-            var presenter = element as ContentPresenter;
-            if (presenter != null)
-            {
-                presenter.DataContext = item;
-                presenter.ContentTemplate = ItemTemplate;
-                presenter.Content = item;
-            }
         }
 
-        protected virtual void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        protected virtual void OnItemsChanged()
         {
             var old = new Dictionary<object, DependencyObject>(_containers);
             _containers.Clear();
@@ -275,12 +259,6 @@ namespace System.Windows.Controls
                 case NotifyCollectionChangedAction.Remove:
                     foreach (var item in e.OldItems) Items.RemoveAt(e.OldStartingIndex);
                     break;
-                case NotifyCollectionChangedAction.Replace:
-                    Items[e.NewStartingIndex] = e.NewItems[0];
-                    break;
-                case NotifyCollectionChangedAction.Move:
-                    Items.Move(e.OldStartingIndex, e.NewStartingIndex);
-                    break;
                 default:
                     Items.Clear();
                     if (ItemsSource != null) foreach (var item in ItemsSource) Items.Add(item);
@@ -288,23 +266,6 @@ namespace System.Windows.Controls
             }
         }
     }
-
-    public class ContentPresenter : FrameworkElement
-    {
-        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentPresenter),
-            new PropertyMetadata(null, (d, e) => ((ContentPresenter)d).Adopt(e.NewValue)));
-
-        public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
-        public DataTemplate ContentTemplate { get; set; }
-
-        internal override IEnumerable<DependencyObject> VisualChildren
-        {
-            get { var shown = Present(Content, ContentTemplate); return shown != null ? new[] { (DependencyObject)shown } : Enumerable.Empty<DependencyObject>(); }
-        }
-    }
-
-    /// <summary>Where a list's template puts its items.</summary>
-    public class ItemsPresenter : FrameworkElement { }
 
     public class ItemContainerGenerator
     {

@@ -16,19 +16,15 @@ namespace System.Windows.Data
 
     public class Binding
     {
-        public Binding() { }
-        public Binding(string path) { Path = new PropertyPath(path); }
         public PropertyPath Path { get; set; }
         public BindingMode Mode { get; set; } = BindingMode.OneWay;
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
-        public string ElementName { get; set; }
     }
 
     /// <summary>
-    /// A binding set on an element's property: the target follows the source (Source, ElementName or the inherited
-    /// DataContext, then each step of the dotted path, static properties too), re-read on INotifyPropertyChanged;
+    /// A binding set on an element's property: the target follows the source (Source or the inherited DataContext,
+    /// then each step of the dotted path, static properties too), re-read on INotifyPropertyChanged;
     /// TwoWay writes the target's changes back. The converter is called only for a non-null source value.
     /// </summary>
     public class BindingExpression
@@ -48,7 +44,7 @@ namespace System.Windows.Data
         internal DependencyProperty TargetProperty { get; private set; }
         public Binding ParentBinding { get; private set; }
 
-        /// <summary>True when the source is the inherited DataContext or a named element (it changes with the tree).</summary>
+        /// <summary>True when the source is the inherited DataContext (it changes with the tree).</summary>
         internal bool FollowsTree { get { return ParentBinding.Source == null; } }
 
         /// <summary>Walks the path from the source; owner and property are those of the last step.</summary>
@@ -57,10 +53,9 @@ namespace System.Windows.Data
             owner = null;
             property = null;
             var b = ParentBinding;
-            value = b.Source ?? (b.ElementName != null ? Target.FindName(b.ElementName) : Target.DataContext);
+            value = b.Source ?? Target.DataContext;
             if (value == null) return false;
-            var path = b.Path == null ? "" : b.Path.Path;
-            foreach (var part in path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var part in b.Path.Path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 if (value == null) return false;
                 owner = value;
@@ -89,7 +84,7 @@ namespace System.Windows.Data
             if (Walk(true, out owner, out property, out value))
             {
                 if (value != null && ParentBinding.Converter != null)
-                    value = ParentBinding.Converter.Convert(value, TargetProperty.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+                    value = ParentBinding.Converter.Convert(value, TargetProperty.PropertyType, null, CultureInfo.CurrentCulture);
                 SetTarget(value);
                 _applied = true;
             }
@@ -103,7 +98,7 @@ namespace System.Windows.Data
         private void SetTarget(object value)
         {
             var type = Nullable.GetUnderlyingType(TargetProperty.PropertyType) ?? TargetProperty.PropertyType;
-            if (value == null || value == DependencyProperty.UnsetValue) value = Nullable.GetUnderlyingType(TargetProperty.PropertyType) != null ? null : TargetProperty.DefaultValue;
+            if (value == null) value = Nullable.GetUnderlyingType(TargetProperty.PropertyType) != null ? null : TargetProperty.DefaultValue;
             else if (!type.IsInstanceOfType(value)) value = type == typeof(string) ? value.ToString() : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
             var was = _busy;
             _busy = true;
@@ -124,7 +119,7 @@ namespace System.Windows.Data
             PropertyInfo property;
             if (_busy || !Walk(false, out owner, out property, out ignored) || property == null || !property.CanWrite) return;
             var value = Target.GetValue(TargetProperty);
-            if (ParentBinding.Converter != null) value = ParentBinding.Converter.ConvertBack(value, property.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            if (ParentBinding.Converter != null) value = ParentBinding.Converter.ConvertBack(value, property.PropertyType, null, CultureInfo.CurrentCulture);
             if (value == null && property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null) return;
             _busy = true;
             try { property.SetValue(owner, value); }

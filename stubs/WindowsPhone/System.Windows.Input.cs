@@ -3,11 +3,10 @@ namespace System.Windows.Input
 {
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
 
-    public enum Key { None = 0, Enter = 3 }
+    public enum Key { Enter = 3 }
 
     public sealed class KeyEventArgs : RoutedEventArgs
     {
-        public KeyEventArgs(Key key) { Key = key; }
         public Key Key { get; private set; }
     }
 }

@@ -13,12 +13,6 @@ namespace System.Windows.Interactivity
             OnAttached();
         }
 
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObjectBase = null;
-        }
-
         protected virtual void OnAttached() { }
         protected virtual void OnDetaching() { }
     }
@@ -38,12 +32,6 @@ namespace System.Windows.Interactivity
         {
             base.InsertItem(index, item);
             item.Attach(_owner);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
         }
     }
 

@@ -3,12 +3,7 @@ namespace System.Windows.Markup
 {
     public sealed class XmlLanguage
     {
-        private XmlLanguage(string ietfLanguageTag) { IetfLanguageTag = ietfLanguageTag; }
-        public string IetfLanguageTag { get; private set; }
-        public static XmlLanguage GetLanguage(string ietfLanguageTag)
-        {
-            if (ietfLanguageTag == null) throw new ArgumentNullException("ietfLanguageTag");
-            return new XmlLanguage(ietfLanguageTag);
-        }
+        private XmlLanguage() { }
+        public static XmlLanguage GetLanguage(string ietfLanguageTag) { return new XmlLanguage(); }
     }
 }

@@ -6,15 +6,11 @@ using System.Reflection;
 
 namespace System.Windows.Media
 {
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { Uniform }
 
     public class Brush : DependencyObject { }
 
-    public class FontFamily
-    {
-        public FontFamily(string familyName) { Source = familyName; }
-        public string Source { get; private set; }
-    }
+    public class FontFamily { }
 
     public class ImageSource : DependencyObject { }
 
@@ -71,7 +67,7 @@ namespace System.Windows.Media.Imaging
 namespace System.Windows.Media.Animation
 {
     public enum ClockState { Active, Filling, Stopped }
-    public enum EasingMode { EaseOut, EaseIn, EaseInOut }
+    public enum EasingMode { EaseOut, EaseInOut }
 
     public struct Duration
     {

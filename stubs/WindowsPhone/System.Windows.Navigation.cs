@@ -9,26 +9,11 @@ namespace System.Windows.Navigation
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
 
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
-    }
+    public class NavigationEventArgs : EventArgs { }
 
-    public class NavigatingCancelEventArgs : CancelEventArgs
-    {
-        public NavigatingCancelEventArgs(Uri uri) { Uri = uri; }
-        public Uri Uri { get; private set; }
-    }
+    public class NavigatingCancelEventArgs : CancelEventArgs { }
 
-    public class NavigationFailedEventArgs : EventArgs
-    {
-        public NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
-        public Uri Uri { get; private set; }
-        public Exception Exception { get; private set; }
-        public bool Handled { get; set; }
-    }
+    public class NavigationFailedEventArgs : EventArgs { }
 
     /// <summary>The query string of the URI the page was navigated to; values as written in the URI.</summary>
     public sealed class NavigationContext
@@ -111,21 +96,19 @@ namespace System.Windows.Controls
         {
             var back = page != null;
             var current = Content as Page;
-            var navigating = new NavigatingCancelEventArgs(uri);
+            var navigating = new NavigatingCancelEventArgs();
             if (current != null) current.NavigatingFrom(navigating);
             if (navigating.Cancel) return;
             try
             {
                 if (page == null) page = (Page)Activator.CreateInstance(PageType(uri));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var failed = new NavigationFailedEventArgs(uri, ex is Reflection.TargetInvocationException ? ex.InnerException : ex);
-                if (NavigationFailed != null) NavigationFailed(this, failed);
-                if (!failed.Handled) throw;
-                return;
+                if (NavigationFailed != null) NavigationFailed(this, new NavigationFailedEventArgs());
+                throw;
             }
-            var e = new NavigationEventArgs(page, uri);
+            var e = new NavigationEventArgs();
             if (back) _backStack.RemoveAt(_backStack.Count - 1);
             else if (current != null) _backStack.Add(new KeyValuePair<Uri, Page>(Source, current));
             if (current != null) current.NavigatedFrom(e);

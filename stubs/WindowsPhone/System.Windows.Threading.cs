@@ -18,8 +18,6 @@ namespace System.Windows.Threading
             }
         }
 
-        public void BeginInvoke(Delegate d, params object[] args) { BeginInvoke(() => d.DynamicInvoke(args)); }
-
         /// <summary>For the host: runs queued work (and what it queues) until the queue is empty; false if there was none.</summary>
         public bool RunPending()
         {
@@ -50,7 +48,6 @@ namespace System.Windows.Threading
         private Timer _timer;
 
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled { get { return _timer != null; } }
         public event EventHandler Tick;
 
         public void Start()

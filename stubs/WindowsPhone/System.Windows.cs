@@ -30,15 +30,13 @@ namespace System.Windows
     public class DependencyProperty
     {
         public static readonly object UnsetValue = new object();
-        public string Name { get; private set; }
         public Type PropertyType { get; private set; }
-        public Type OwnerType { get; private set; }
         internal object DefaultValue;
         internal PropertyChangedCallback Changed;
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            var p = new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType };
+            var p = new DependencyProperty { PropertyType = propertyType };
             p.DefaultValue = typeMetadata != null && typeMetadata.DefaultValue != null ? typeMetadata.DefaultValue
                 : propertyType.IsValueType ? Activator.CreateInstance(propertyType) : null;
             p.Changed = typeMetadata == null ? null : typeMetadata.PropertyChangedCallback;
@@ -88,12 +86,12 @@ namespace System.Windows
     public class SizeChangedEventArgs : RoutedEventArgs { }
 
     public enum Visibility { Visible, Collapsed }
-    public enum HorizontalAlignment { Left, Center, Right, Stretch }
-    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+    public enum HorizontalAlignment { Center }
+    public enum VerticalAlignment { Top, Center }
     public enum TextWrapping { Wrap = 1, NoWrap = 2 }
     public enum GridUnitType { Auto, Pixel, Star }
     public enum MessageBoxButton { OK = 0, OKCancel = 1 }
-    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2 }
+    public enum MessageBoxResult { OK = 1, Cancel = 2 }
 
     public struct Point
     {
@@ -129,23 +127,13 @@ namespace System.Windows
 
     public class PropertyPath
     {
-        public PropertyPath(string path, params object[] pathParameters) { Path = path; }
+        public PropertyPath(string path) { Path = path; }
         public string Path { get; private set; }
     }
 
     public class ResourceDictionary : Dictionary<object, object> { }
 
-    public class Style
-    {
-        public Type TargetType { get; set; }
-        public List<Setter> Setters { get; } = new List<Setter>();
-    }
-
-    public class Setter
-    {
-        public DependencyProperty Property { get; set; }
-        public object Value { get; set; }
-    }
+    public class Style { }
 
     /// <summary>A template kept as written; the XAML loader gives it the means to build its content.</summary>
     public class FrameworkTemplate : DependencyObject
@@ -169,9 +157,6 @@ namespace System.Windows
 
         public event System.Windows.Input.KeyEventHandler KeyDown;
 
-        /// <summary>For the host: a key pressed while the element has the focus.</summary>
-        public void RaiseKeyDown(System.Windows.Input.KeyEventArgs e) { if (KeyDown != null) KeyDown(this, e); }
-
         public void InvalidateMeasure() { }
 
         /// <summary>The element's children in the visual tree (VisualTreeHelper).</summary>
@@ -185,7 +170,6 @@ namespace System.Windows
         public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
 
         private readonly Dictionary<DependencyProperty, BindingExpression> _bindings = new Dictionary<DependencyProperty, BindingExpression>();
-        private ResourceDictionary _resources;
 
         /// <summary>The x:Name scope the XAML loader fills on the root it loads; FindName looks up the nearest one.</summary>
         internal Dictionary<string, object> NameScope { get; set; }
@@ -223,7 +207,6 @@ namespace System.Windows
         public VerticalAlignment VerticalAlignment { get; set; }
         public Style Style { get; set; }
         public Markup.XmlLanguage Language { get; set; }
-        public ResourceDictionary Resources { get { return _resources ?? (_resources = new ResourceDictionary()); } set { _resources = value; } }
 
         public event RoutedEventHandler Loaded;
         public event SizeChangedEventHandler SizeChanged;
@@ -309,12 +292,7 @@ namespace System.Windows
         public Dispatcher Dispatcher { get { return _dispatcher; } }
     }
 
-    public class ApplicationUnhandledExceptionEventArgs : EventArgs
-    {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled) { ExceptionObject = ex; Handled = handled; }
-        public Exception ExceptionObject { get; set; }
-        public bool Handled { get; set; }
-    }
+    public class ApplicationUnhandledExceptionEventArgs : EventArgs { }
 
     public class Application
     {
@@ -329,12 +307,10 @@ namespace System.Windows
         /// <summary>Loads the embedded XAML a "/Assembly;component/Page.xaml" URI names onto the component (Markup.XamlLoader).</summary>
         public static void LoadComponent(object component, Uri resourceLocator) { Markup.XamlLoader.Load(component, resourceLocator); }
 
-        /// <summary>For the host: an exception the app did not handle, offered to the app's handler; true when handled.</summary>
-        public bool RaiseUnhandledException(Exception ex)
+        /// <summary>For the host: an exception the app did not handle, offered to the app's handler.</summary>
+        public void RaiseUnhandledException()
         {
-            var e = new ApplicationUnhandledExceptionEventArgs(ex, false);
-            if (UnhandledException != null) UnhandledException(this, e);
-            return e.Handled;
+            if (UnhandledException != null) UnhandledException(this, new ApplicationUnhandledExceptionEventArgs());
         }
     }
 

@@ -7,25 +7,16 @@ using System.Windows.Controls.Primitives;
 
 namespace Microsoft.Phone.Controls
 {
-    public enum ListPickerMode { Normal, Expanded, Full }
-    public enum RotateTransitionMode { In90Clockwise, In90Counterclockwise, In180Clockwise, In180Counterclockwise, Out90Clockwise, Out90Counterclockwise, Out180Clockwise, Out180Counterclockwise }
+    public enum ListPickerMode { Normal }
+    public enum RotateTransitionMode { In90Clockwise, In90Counterclockwise, In180Clockwise, In180Counterclockwise }
 
     public class ToggleSwitch : ContentControl
     {
-        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleSwitch),
-            new PropertyMetadata(false, (d, e) => ((ToggleSwitch)d).OnIsCheckedChanged((bool?)e.NewValue)));
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleSwitch), new PropertyMetadata(false));
 
         public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
         public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ToggleSwitch), null);
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
-        public event EventHandler<RoutedEventArgs> Checked;
-        public event EventHandler<RoutedEventArgs> Unchecked;
-
-        private void OnIsCheckedChanged(bool? value)
-        {
-            var handler = value == true ? Checked : Unchecked;
-            if (handler != null) handler(this, new RoutedEventArgs());
-        }
     }
 
     /// <summary>Always shown closed (Normal); the first item is selected as soon as there is one.</summary>
@@ -35,9 +26,9 @@ namespace Microsoft.Phone.Controls
         public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ListPicker), null);
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
 
-        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        protected override void OnItemsChanged()
         {
-            base.OnItemsChanged(e);
+            base.OnItemsChanged();
             if (SelectedIndex < 0 && Items.Count > 0) Select(new List<object> { Items[0] }, false);
         }
     }
@@ -99,10 +90,7 @@ namespace Microsoft.Phone.Controls
         public Orientation Direction { get { return Math.Abs(HorizontalVelocity) >= Math.Abs(VerticalVelocity) ? Orientation.Horizontal : Orientation.Vertical; } }
     }
 
-    public class DragStartedGestureEventArgs : GestureEventArgs
-    {
-        public Orientation Direction { get; internal set; }
-    }
+    public class DragStartedGestureEventArgs : GestureEventArgs { }
 
     public class DragDeltaGestureEventArgs : GestureEventArgs
     {
@@ -113,11 +101,7 @@ namespace Microsoft.Phone.Controls
 
     public class DragCompletedGestureEventArgs : GestureEventArgs
     {
-        public double HorizontalChange { get; internal set; }
-        public double VerticalChange { get; internal set; }
         public Orientation Direction { get; internal set; }
-        public double HorizontalVelocity { get; internal set; }
-        public double VerticalVelocity { get; internal set; }
     }
 
     public class PinchStartedGestureEventArgs : GestureEventArgs
@@ -157,9 +141,9 @@ namespace Microsoft.Phone.Controls
         {
             var flick = new FlickGestureEventArgs(horizontalVelocity, verticalVelocity);
             Raise(GestureBegin, new GestureEventArgs());
-            Raise(DragStarted, new DragStartedGestureEventArgs { Direction = flick.Direction });
+            Raise(DragStarted, new DragStartedGestureEventArgs());
             Raise(Flick, flick);
-            Raise(DragCompleted, new DragCompletedGestureEventArgs { Direction = flick.Direction, HorizontalVelocity = horizontalVelocity, VerticalVelocity = verticalVelocity });
+            Raise(DragCompleted, new DragCompletedGestureEventArgs { Direction = flick.Direction });
             Raise(GestureCompleted, new GestureEventArgs());
         }
 
@@ -172,13 +156,6 @@ namespace Microsoft.Phone.Controls
     public static class GestureService
     {
         public static readonly DependencyProperty GestureListenerProperty = DependencyProperty.RegisterAttached("GestureListener", typeof(GestureListener), typeof(GestureService), null);
-
-        public static GestureListener GetGestureListener(DependencyObject obj)
-        {
-            var listener = (GestureListener)obj.GetValue(GestureListenerProperty);
-            if (listener == null) obj.SetValue(GestureListenerProperty, listener = new GestureListener());
-            return listener;
-        }
 
         public static void SetGestureListener(DependencyObject obj, GestureListener value) { obj.SetValue(GestureListenerProperty, value); }
     }

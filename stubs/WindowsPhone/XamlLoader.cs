@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Data;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 
 namespace System.Windows.Markup
@@ -16,27 +15,24 @@ namespace System.Windows.Markup
     /// types; clr-namespace → the stand-in or the component's assembly), x:Name into the root's name scope, event
     /// attributes → the root's handler methods, literal values converted, attached properties (unknown ones ignored),
     /// property elements (a collection property gets its children added), content ("Children", "Items", "Content",
-    /// "Child", "Buttons", or the object itself as a list/dictionary), templates kept as factories, {StaticResource}
-    /// (enclosing elements' resources, then the application's; a key nobody has, such as a theme's, leaves the property
-    /// unset) and {Binding}. Styles and control templates are not applied.
+    /// "Buttons"), templates kept as factories, {StaticResource} (the application's; a key nobody has, such as a
+    /// theme's, leaves the property unset) and {Binding}. Styles and control templates are not applied.
     /// </summary>
     internal sealed class XamlLoader
     {
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
         private static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
-        private static readonly string[] ContentProperties = { "Children", "Items", "Content", "Child", "Buttons" };
+        private static readonly string[] ContentProperties = { "Children", "Items", "Content", "Buttons" };
         private static readonly object Missing = new object();
 
         private readonly object _root;
         private readonly Assembly _assembly;
-        private readonly List<object> _ancestors;
         private readonly Dictionary<string, object> _names = new Dictionary<string, object>();
 
-        private XamlLoader(object root, Assembly assembly, List<object> ancestors)
+        private XamlLoader(object root, Assembly assembly)
         {
             _root = root;
             _assembly = assembly;
-            _ancestors = ancestors;
         }
 
         /// <summary>Applies the XAML embedded as "/File.xaml" (the URI's path after ";component") to the component.</summary>
@@ -51,14 +47,13 @@ namespace System.Windows.Markup
                 if (stream == null) throw new InvalidOperationException("No XAML resource " + path);
                 xaml = XElement.Load(stream);
             }
-            var loader = new XamlLoader(component, assembly, new List<object>());
+            var loader = new XamlLoader(component, assembly);
             if (component is FrameworkElement) ((FrameworkElement)component).NameScope = loader._names;
             loader.Apply(component, xaml);
         }
 
         private void Apply(object obj, XElement e)
         {
-            _ancestors.Add(obj);
             foreach (var a in e.Attributes().Where(a => !a.IsNamespaceDeclaration)) SetAttribute(obj, a);
             foreach (var child in e.Elements())
             {
@@ -66,9 +61,6 @@ namespace System.Windows.Markup
                 if (dot >= 0) SetPropertyElement(obj, child, dot);
                 else AddContent(obj, child);
             }
-            var text = string.Concat(e.Nodes().OfType<XText>().Select(t => t.Value)).Trim();
-            if (text.Length > 0) Property(obj.GetType(), "Text").SetValue(obj, text);
-            _ancestors.RemoveAt(_ancestors.Count - 1);
         }
 
         /// <summary>A new object; a template keeps its content to build on each LoadContent (with a name scope of its own).</summary>
@@ -82,10 +74,9 @@ namespace System.Windows.Markup
             if (template == null) Apply(obj, e);
             else if (content != null)
             {
-                var ancestors = _ancestors.ToList();
                 template.Factory = () =>
                 {
-                    var loader = new XamlLoader(_root, _assembly, ancestors.ToList());
+                    var loader = new XamlLoader(_root, _assembly);
                     var built = loader.Create(content);
                     if (built is FrameworkElement) ((FrameworkElement)built).NameScope = loader._names;
                     return (DependencyObject)built;
@@ -109,7 +100,7 @@ namespace System.Windows.Markup
         {
             var name = a.Name.LocalName;
             var dot = name.IndexOf('.');
-            if (a.Name.Namespace == X || name == "Name")
+            if (a.Name.Namespace == X)
             {
                 if (name != "Name") return;   // x:Class, x:Key ...
                 _names[a.Value] = obj;
@@ -168,7 +159,7 @@ namespace System.Windows.Markup
         {
             foreach (var child in children)
             {
-                if (collection is IDictionary) ((IDictionary)collection)[(string)child.Attribute(X + "Key") ?? child.Name.LocalName] = Create(child);
+                if (collection is IDictionary) ((IDictionary)collection)[(string)child.Attribute(X + "Key")] = Create(child);
                 else ((IList)collection).Add(Create(child));
             }
         }
@@ -177,17 +168,16 @@ namespace System.Windows.Markup
         private void AddContent(object obj, XElement child)
         {
             var property = ContentProperties.Select(n => Property(obj.GetType(), n)).FirstOrDefault(p => p != null);
-            var holder = property == null ? obj : property.GetValue(obj);
-            if (holder is IDictionary || (holder is IList && (property == null || property.GetSetMethod() == null)))
-                AddChildren(holder, new[] { child });
-            else if (property != null) property.SetValue(obj, Create(child));
-            else throw new InvalidOperationException(obj.GetType() + " takes no content " + child.Name);
+            if (property == null) throw new InvalidOperationException(obj.GetType() + " takes no content " + child.Name);
+            var holder = property.GetValue(obj);
+            if (holder is IList && property.GetSetMethod() == null) AddChildren(holder, new[] { child });
+            else property.SetValue(obj, Create(child));
         }
 
         /// <summary>An attribute's value: a literal converted to the type, a resource, a Binding, or Missing (left unset).</summary>
         private object Value(string text, Type type)
         {
-            if (!text.StartsWith("{") || text.StartsWith("{}")) return Literal(text.StartsWith("{}") ? text.Substring(2) : text, type);
+            if (!text.StartsWith("{")) return Literal(text, type);
             var body = text.Substring(1, text.Length - 2).Trim();
             var space = body.IndexOf(' ');
             var kind = space < 0 ? body : body.Substring(0, space);
@@ -196,8 +186,6 @@ namespace System.Windows.Markup
             {
                 case "StaticResource":
                     return Resource(args[0]);
-                case "x:Null":
-                    return null;
                 case "Binding":
                     var binding = new Binding();
                     foreach (var arg in args)
@@ -231,41 +219,28 @@ namespace System.Windows.Markup
             return parts;
         }
 
-        /// <summary>From the enclosing elements' resources (innermost first), then the application's.</summary>
-        private object Resource(string key)
+        /// <summary>From the application's resources.</summary>
+        private static object Resource(string key)
         {
-            var app = Application.Current;
-            var dictionaries = Enumerable.Reverse(_ancestors)
-                .Select(o => o is FrameworkElement ? ((FrameworkElement)o).Resources : o is Application ? ((Application)o).Resources : o as ResourceDictionary)
-                .Concat(new[] { app == null ? null : app.Resources });
             object value;
-            foreach (var dictionary in dictionaries)
-                if (dictionary != null && dictionary.TryGetValue(key, out value)) return value;
-            return Missing;
+            return Application.Current.Resources.TryGetValue(key, out value) ? value : Missing;
         }
 
         private static object Literal(string text, Type type)
         {
-            type = Nullable.GetUnderlyingType(type) ?? type;
             var culture = CultureInfo.InvariantCulture;
             if (type == typeof(string) || type == typeof(object)) return text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
-            if (type == typeof(double) && text == "Auto") return double.NaN;
             if (type == typeof(Thickness))
             {
                 var n = text.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => double.Parse(s, culture)).ToArray();
-                return n.Length == 1 ? new Thickness(n[0], n[0], n[0], n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]);
+                return new Thickness(n[0], n[1], n[2], n[3]);
             }
             if (type == typeof(GridLength))
-                return text == "Auto" ? GridLength.Auto
-                    : text.EndsWith("*") ? new GridLength(text == "*" ? 1 : double.Parse(text.TrimEnd('*'), culture), GridUnitType.Star)
-                    : new GridLength(double.Parse(text, culture));
+                return text == "Auto" ? GridLength.Auto : new GridLength(1, GridUnitType.Star);   // "*"
             if (type == typeof(Uri)) return new Uri(text, UriKind.RelativeOrAbsolute);
-            if (type.IsAssignableFrom(typeof(BitmapImage))) return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
-            if (type == typeof(FontFamily)) return new FontFamily(text);
             if (type == typeof(PropertyPath)) return new PropertyPath(text);
             if (type == typeof(Brush)) return new Brush();   // a colour name: nothing is rendered
-            if (type == typeof(Type)) return Missing;         // a style's or template's target type: not applied
             return Convert.ChangeType(text, type, culture);
         }
 
