@@ -347,6 +347,12 @@ namespace WebAxsW
 					// アクセスURL 共用フォルダ取得ページに遷移
 					this.NavigationService.Navigate(new Uri("/SharedFoldersPage.xaml", UriKind.Relative));
 				}
+				else
+				{
+					// 遷移しないので、画面を使えるように戻す
+					IsEnabled = true;
+					ApplicationBar.IsVisible = true;
+				}
 			}
 		}
 		#endregion
@@ -486,11 +492,7 @@ namespace WebAxsW
 			if (!isEdit)
 			{
 				// チェックボックスを消す前に選択解除
-				foreach (var item in NasList.SelectedItems)	// List を操作している最中に選択項目を外すと InvaliedOperationException になる
-				{
-					ListBoxItem container = this.NasList.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-					container.IsSelected = false;
-				}
+				NasList.SelectedItems.Clear();	// List を操作している最中に選択項目を外すと InvaliedOperationException になる
 				NasList.IsReorderEnabled = false;
 			}
 			else

@@ -1818,11 +1818,8 @@ namespace WebAxsW
             _isModeChanging = true;
             if (!isEdit)
             {
-                foreach (var item in FileList.SelectedItems)
-                {
-                    var listBoxItem = FileList.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-                    listBoxItem.IsSelected = false;
-                }
+                // 一覧を回しながら選択を外すと例外になり、仮想化された項目にはコンテナーがないので、まとめて外す
+                FileList.SelectedItems.Clear();
             }
             else
             {

@@ -223,6 +223,8 @@ namespace WebAccess
                 case "thumbnail":
                     {
                         var full = PlainFile(path);
+                        if (Param(form, "size") == "3L")   // dropped from the sizes at firmware 3.30 (Version)
+                            throw new Fail(400, "Syntax error");
                         if (Array.IndexOf(PictureExtensions, Path.GetExtension(full).ToLowerInvariant()) < 0)
                             throw new Fail(415, "Unsupported file type");
                         Bytes(response, File.ReadAllBytes(full), ContentType(full), false); // renders nothing: the picture itself

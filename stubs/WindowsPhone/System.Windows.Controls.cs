@@ -290,8 +290,16 @@ namespace System.Windows.Controls
         internal ScrollViewer ScrollHost { get; private set; }
         public SelectionMode SelectionMode { get; set; }
 
-        /// <summary>A copy of the selected items, in the order they were selected.</summary>
-        public IList SelectedItems { get { return new List<object>(Selection); } }
+        /// <summary>The selected items, in the order they were selected: live, as the SDK's (a selection changed while
+        /// they are enumerated ends the enumeration with InvalidOperationException); Clear deselects them all.</summary>
+        public IList SelectedItems { get { return new SelectedItemCollection(this); } }
+
+        private sealed class SelectedItemCollection : Collection<object>
+        {
+            private readonly Selector _owner;
+            public SelectedItemCollection(Selector owner) : base(owner.Selection) { _owner = owner; }
+            protected override void ClearItems() { _owner.Select(new List<object>(), true); }
+        }
 
         internal override bool IsMultiple { get { return SelectionMode != SelectionMode.Single; } }
         internal override IEnumerable<DependencyObject> VisualChildren { get { return new[] { ScrollHost }; } }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Windows.Controls;
 using PhoneHost;
 using WebAxsW.Models;
 using WebAxsW.Resources;
@@ -113,6 +114,8 @@ namespace WebAxsW.Tests
             Assert.Equal(AppResources.TEXT_DELETEFILE, _phone.Box.Text);
             _phone.Do("cancel");
             Assert.True(Directory.Exists(_nas.Local("/photos/zeta")));
+            Assert.Equal(0, _phone.Ui(() => ((ListBox)_phone.FindName("AllListView")).SelectedItems.Count)); // left edit mode: none selected
+            Assert.Empty(_phone.Errors);
 
             Edit("DeleteButton", "0 2");
             var screen = _phone.Do("ok");
@@ -130,6 +133,12 @@ namespace WebAxsW.Tests
 
             Edit("CopyButton", "1 2");
             Assert.IsType<SelectFolderPage>(_phone.Page);
+            var beach = _phone.Ui(() => App.Model.SelectFileInfo.All.Single(i => i.Name == "beach.jpg").Icon);
+            Assert.Same(App.Model.Config.FileTypeList.TypeDictionary[FileTypeItem.FileTypeId.Picture].Icon, beach); // no thumbnails here
+
+            Directory.Delete(_nas.Local("/photos/zeta"));   // gone before it is opened: its listing fails, photos stays current
+            _phone.Do("select ListView 0");
+            _phone.Do("ok");
             _phone.Do("tap UpButton");
             _phone.Do("select ListView 0");   // music
             _phone.Do("tap PasteButton");

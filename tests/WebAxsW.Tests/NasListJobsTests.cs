@@ -142,6 +142,30 @@ namespace WebAxsW.Tests
                 phone.Do("ok");
                 Assert.Equal("B | b", List(phone));
                 Assert.Equal("B", new NasInfoListViewModel().Read().Collection.Single().NasName);
+
+                // back leaves edit mode with nothing selected
+                phone.Do("tap EditButton");
+                phone.Do("select NasList 0");
+                phone.Do("back");
+                Assert.Equal("B | b", List(phone));
+                Assert.Empty(phone.Errors);
+            }
+        }
+
+        [Fact]
+        public void ASharedUrlEntryOpensNoPageAndTheListStaysUsable()
+        {
+            Phone.ClearStorage();
+            var list = new NasInfoListViewModel();
+            list.Collection.Add(new NasInfoItemViewModel { NasName = "Link", AccessInfo = "link", RegistType = NasInfoItemViewModel.NasRegistType.SharedNasUrl });
+            list.Write();
+            using (var phone = new Phone())
+            {
+                phone.Start();
+                phone.Do("select NasList 0");
+                Assert.IsType<MainPage>(phone.Page);
+                phone.Do("tap NewButton");
+                Assert.IsType<NasInfoPage>(phone.Page);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.IO;
 using System.Threading;
 using WebAxsW.Models;
 using WebAxsW.Net;
@@ -27,6 +28,18 @@ namespace WebAxsW.Tests
             Assert.Equal(0, config.ConnectionInfo.DisconnectedTimeout % 1000);
             Assert.True(config.ConnectionInfo.SharedUrlLimitMin <= config.ConnectionInfo.SharedUrlLimitMax);
             Assert.False(string.IsNullOrEmpty(config.FeedbackInfo.FeedbackMailTo));
+
+            // no Config.xml where the app runs: the construction fails with the cause, not a Config of nulls
+            var dir = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+            try
+            {
+                Assert.ThrowsAny<IOException>(() => new Config());
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(dir);
+            }
         }
 
         [Fact]

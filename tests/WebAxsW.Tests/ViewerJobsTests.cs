@@ -71,7 +71,7 @@ namespace WebAxsW.Tests
             Assert.Contains("1/4", screen);
             Assert.Equal(NasFolder.Picture, CenterData);
             var uri = _phone.Ui(() => Shown.ConnInfo[0].ConnectionCommand.InnerCommand.RequestUri.AbsoluteUri);
-            Assert.Contains("/rpc/thumbnail/photos/beach.jpg?size=3L", uri); // the stand-in NAS is 3.3: 3L, not 4L
+            Assert.Contains("/rpc/thumbnail/photos/beach.jpg?size=4L", uri); // the stand-in NAS is 3.3, which no longer has 3L
 
             Assert.Contains("2/4", _phone.Do("flick left"));
             _phone.Do("flick right");

@@ -283,6 +283,7 @@ namespace WebAxsW
                 if (doAfterErrorProcess)
                 {
                     ViewProgress(false);
+                    RestoreFolder();
                     MessageBox.Show(message, AppResources.CAPTION_ERROR, MessageBoxButton.OK);
                     ApplicationBar.IsVisible = true;
                 }
@@ -329,6 +330,7 @@ namespace WebAxsW
                     Dispatcher.BeginInvoke(() =>
                     {
                         ViewProgress(false);
+                        RestoreFolder();
                         MessageBox.Show(e.Text, AppResources.CAPTION_ERROR, MessageBoxButton.OK);
                         ApplicationBar.IsVisible = true;
                     });
@@ -370,6 +372,8 @@ namespace WebAxsW
                         //StackPanel、Grid経由でバインドままで強制更新を行うと画面表示が安定するようになりました。
                         LayoutRoot.DataContext = null;
                         LayoutRoot.DataContext = e.FileInfoList;
+                        e.FileInfoList.Path = _currentPath;
+                        e.FileInfoList.Index = _currentIndex;
 
                         if (_scrollViewer == null)
                         {
@@ -391,10 +395,28 @@ namespace WebAxsW
                 Dispatcher.BeginInvoke(() =>
                 {
                     ViewProgress(false);
+                    RestoreFolder();
                     MessageBox.Show(e.Text, AppResources.CAPTION_ERROR, MessageBoxButton.OK);
                     ApplicationBar.IsVisible = true;
                 });
             }
+        }
+
+        // 一覧の取得に失敗したときは、表示中の一覧のフォルダーに戻す
+        private void RestoreFolder()
+        {
+            var shown = LayoutRoot.DataContext as WebAxsW.ViewModels.FileInfoListViewModel;
+            if (shown == null)
+            {
+                return;
+            }
+            SelectFileInfo = shown;
+            _currentPath = shown.Path;
+            _currentIndex = shown.Index;
+            UpdateApplicationBar();
+
+            var pathList = _currentPath.Split('/');
+            ApplicationTitle.Text = (_currentPath == "/") ? NasInfo.NasName : pathList[pathList.Length - 1];
         }
 
         // アプリケーションバーの更新

@@ -58,9 +58,9 @@ namespace WebAxsW.ViewModels
                 return App.Model.Config.FileTypeList.TypeDictionary[TypeId].Icon;
             }
 
-            if (Thumbnail == null)
+            if (Thumbnail == null || _icon != null)
             {
-                return null;
+                return _icon;
             }
 
             if (IsIconCache && _icon != null)
@@ -110,7 +110,7 @@ namespace WebAxsW.ViewModels
             }
             set
             {
-                _icon = null;
+                _icon = value;
                 OnPropertyChanged("Icon");
             }
         }

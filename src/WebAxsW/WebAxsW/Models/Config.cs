@@ -46,10 +46,7 @@ namespace WebAxsW.Models {
 
 
     public Config() {
-      try {
-        Read();
-      }
-      catch ( Exception ) {}
+      Read();
     }
 
     private void Read() {

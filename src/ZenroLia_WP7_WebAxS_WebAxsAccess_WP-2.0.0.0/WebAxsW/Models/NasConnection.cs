@@ -891,7 +891,7 @@ namespace WebAxsW.Models
                     // 「3L」を取得した時は、コネクションエラー。
                     WebAxsThumbnailCommand thumbnailCmd = (WebAxsThumbnailCommand)cmd;
                     thumbnailCmd.Path = item.Path;
-                    if (Version > STANDARD_VERSION)
+                    if (Version >= STANDARD_VERSION)
                     {
                         thumbnailCmd.ThumbnailSize = "4L";
                     }
