@@ -58,12 +58,12 @@ namespace WebAxsW.ViewModels
                 return App.Model.Config.FileTypeList.TypeDictionary[TypeId].Icon;
             }
 
-            if (Thumbnail == null || _icon != null)
+            if (Thumbnail == null)
             {
                 return _icon;
             }
 
-            if (IsIconCache && _icon != null)
+            if (_icon != null)
             {
                 return _icon;
             }
