@@ -9,7 +9,7 @@ namespace WebAxsW.Models
         /// <summary>
         /// ファイルの種類の一覧を取得する
         /// </summary>
-        public ItemCollencion Collection { get; private set; }
+        public ItemCollection Collection { get; private set; }
 
         /// <summary>
         /// ファイルの種類を引くディクショナリを取得する
@@ -36,7 +36,7 @@ namespace WebAxsW.Models
         /// </summary>
         public FileTypeList()
         {
-            this.Collection = new ItemCollencion();
+            this.Collection = new ItemCollection();
             this.TypeDictionary = new Dictionary<FileTypeItem.FileTypeId, FileTypeItem>();
             this.ExtDictionary = new Dictionary<string, FileTypeItem>();
         }
@@ -46,8 +46,8 @@ namespace WebAxsW.Models
         /// </summary>
         public FileTypeItem GetAssociationItem(String name)
         {
-            String[] exts = name.Split('.');
-            String ext = exts[exts.Length - 1].ToLower();
+            String[] nameParts = name.Split('.');
+            String ext = nameParts[nameParts.Length - 1].ToLower();
 
             if (this.ExtDictionary.ContainsKey(ext) == true)
             {
@@ -60,7 +60,7 @@ namespace WebAxsW.Models
         /// <summary>
         /// ファイルの種類のコレクションクラスを定義する
         /// </summary>
-        public class ItemCollencion : ObservableCollection<FileTypeItem>
+        public class ItemCollection : ObservableCollection<FileTypeItem>
         {
         }
     }

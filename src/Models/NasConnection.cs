@@ -516,13 +516,13 @@ namespace WebAxsW.Models
 
             if (cmd.RequestUri.ToString() != cmd.ResponseUri.ToString())
             {
-                string wk = cmd.ResponseUri.ToString();
-                int num = wk.IndexOf("/rpc/");
-                if (num > 0)
+                string responseUrl = cmd.ResponseUri.ToString();
+                int rpcIndex = responseUrl.IndexOf("/rpc/");
+                if (rpcIndex > 0)
                 {
-                    wk = wk.Substring(0, num + 1);
+                    responseUrl = responseUrl.Substring(0, rpcIndex + 1);
                 }
-                _accessUrl = wk;
+                _accessUrl = responseUrl;
             }
             else if (cmd.ResponseUri.ToString().StartsWith(App.Model.Config.ConnectionInfo.BuffaloNasUrl, StringComparison.CurrentCultureIgnoreCase))
             {
@@ -595,8 +595,8 @@ namespace WebAxsW.Models
                     List<FileInfoItemViewModel> fileInfoList = new List<FileInfoItemViewModel>();
                     FileInfoComparer comparer = new FileInfoComparer();
 
-                    bool isThumbnail = (bool)((bool[])cmd.Param)[0];
-                    bool enableIconCache = (bool)((bool[])cmd.Param)[1];
+                    bool isThumbnail = ((bool[])cmd.Param)[0];
+                    bool enableIconCache = ((bool[])cmd.Param)[1];
 
                     foreach (WebAxsLsCommand.LsResult result in cmd.Results)
                     {
@@ -635,10 +635,10 @@ namespace WebAxsW.Models
                         }
 
                         // 挿入位置を検索
-                        int oi = fileInfoList.BinarySearch(item, comparer);
-                        if (oi < 0)
+                        int index = fileInfoList.BinarySearch(item, comparer);
+                        if (index < 0)
                         {
-                            fileInfoList.Insert(~oi, item);
+                            fileInfoList.Insert(~index, item);
                         }
                     }
 
@@ -700,7 +700,7 @@ namespace WebAxsW.Models
                 cmd.AccessUrl = _accessUrl;
 
                 cmd.DownloadStream = new MemoryStream();
-                cmd.ThumbnailSize = "L";
+                cmd.ThumbnailSize = WebAxsThumbnailCommand.THUMBSIZE_L;
                 cmd.Path = item.Path;
                 cmd.Param = item;
 
@@ -893,11 +893,11 @@ namespace WebAxsW.Models
                     thumbnailCmd.Path = item.Path;
                     if (Version >= STANDARD_VERSION)
                     {
-                        thumbnailCmd.ThumbnailSize = "4L";
+                        thumbnailCmd.ThumbnailSize = WebAxsThumbnailCommand.THUMBSIZE_4L;
                     }
                     else 
                     {
-                        thumbnailCmd.ThumbnailSize = "3L";
+                        thumbnailCmd.ThumbnailSize = WebAxsThumbnailCommand.THUMBSIZE_3L;
                     }
                 }
                 else
@@ -1597,7 +1597,7 @@ namespace WebAxsW.Models
                 cmd.AccessUrl = _accessUrl;
 
                 cmd.Path = path;
-                cmd.TargetType = "thumbnail";
+                cmd.TargetType = WebAxsPurgeCommand.TARGETTYPE_THUMBNAIL;
 
                 AddCommand(command);
                 // コネクションを開始する

@@ -8,7 +8,7 @@ namespace WebAxsW.Models
         /// <summary>
         /// NAS の種類の一覧を取得する
         /// </summary>
-        public ItemCollencion Collection { get; private set; }
+        public ItemCollection Collection { get; private set; }
 
         /// <summary>
         /// NAS の種類からアイテムを引くディクショナリを取得する
@@ -20,14 +20,14 @@ namespace WebAxsW.Models
         /// </summary>
         public NasTypeList()
         {
-            this.Collection = new ItemCollencion();
+            this.Collection = new ItemCollection();
             this.TypeDictionary = new Dictionary<int, NasTypeItem>();
         }
 
         /// <summary>
         /// NAS のコレクションクラスを定義する
         /// </summary>
-        public class ItemCollencion : ObservableCollection<NasTypeItem>
+        public class ItemCollection : ObservableCollection<NasTypeItem>
         {
         }
     }

@@ -55,50 +55,50 @@ namespace WebAxsW.Models
 
 		public void Activated()
 		{
-			IDictionary<string, object> pmanState = PhoneApplicationService.Current.State;
-			if ( pmanState.ContainsKey( "CurrentNasInfoIndex" ) )
+			IDictionary<string, object> state = PhoneApplicationService.Current.State;
+			if ( state.ContainsKey( "CurrentNasInfoIndex" ) )
 			{
-				CurrentNasInfoIndex = (int)pmanState["CurrentNasInfoIndex"];
+				CurrentNasInfoIndex = (int)state["CurrentNasInfoIndex"];
 			}
-			if ( pmanState.ContainsKey( "CurrentNasInfoItem" ) )
+			if ( state.ContainsKey( "CurrentNasInfoItem" ) )
 			{
-				CurrentNasInfoItem = ( NasInfoItemViewModel )pmanState["CurrentNasInfoItem"];
+				CurrentNasInfoItem = ( NasInfoItemViewModel )state["CurrentNasInfoItem"];
 			}
-			if ( pmanState.ContainsKey( "CurrentNasInfoItem.SessionCookie" ) && CurrentNasInfoItem != null )
+			if ( state.ContainsKey( "CurrentNasInfoItem.SessionCookie" ) && CurrentNasInfoItem != null )
 			{
-				CurrentNasInfoItem.SessionCookie = (Cookie)pmanState["CurrentNasInfoItem.SessionCookie"];
+				CurrentNasInfoItem.SessionCookie = (Cookie)state["CurrentNasInfoItem.SessionCookie"];
 			}
-			if ( pmanState.ContainsKey( "CurrentFileInfoList" ) )
+			if ( state.ContainsKey( "CurrentFileInfoList" ) )
 			{
-				CurrentFileInfoList = ( List < FileInfoListViewModel > )pmanState["CurrentFileInfoList"];
+				CurrentFileInfoList = ( List < FileInfoListViewModel > )state["CurrentFileInfoList"];
 			}
-			if ( pmanState.ContainsKey( "SelectFileInfo" ) )
+			if ( state.ContainsKey( "SelectFileInfo" ) )
 			{
-				SelectFileInfo = ( FileInfoListViewModel )pmanState["SelectFileInfo"];
+				SelectFileInfo = ( FileInfoListViewModel )state["SelectFileInfo"];
 			}
-			if ( pmanState.ContainsKey( "CurrentFilePivotIndex" ) )
+			if ( state.ContainsKey( "CurrentFilePivotIndex" ) )
 			{
-				CurrentFilePivotIndex = (int)pmanState["CurrentFilePivotIndex"];
+				CurrentFilePivotIndex = (int)state["CurrentFilePivotIndex"];
 			}
-			if ( pmanState.ContainsKey( "CurrentPicturesInfo" ) )
+			if ( state.ContainsKey( "CurrentPicturesInfo" ) )
 			{
-				CurrentPicturesInfo = ( PicturesViewModel )pmanState["CurrentPicturesInfo"];
+				CurrentPicturesInfo = ( PicturesViewModel )state["CurrentPicturesInfo"];
 			}
 		}
 
 		public void Deactivated()
 		{
-			IDictionary<string, object> pmanState = PhoneApplicationService.Current.State;
-			pmanState["CurrentNasInfoIndex"] = CurrentNasInfoIndex;
-			pmanState["CurrentNasInfoItem"] = CurrentNasInfoItem;
+			IDictionary<string, object> state = PhoneApplicationService.Current.State;
+			state["CurrentNasInfoIndex"] = CurrentNasInfoIndex;
+			state["CurrentNasInfoItem"] = CurrentNasInfoItem;
 			if ( CurrentNasInfoItem != null )
 			{
-				pmanState["CurrentNasInfoItem.SessionCookie"] = CurrentNasInfoItem.SessionCookie;
+				state["CurrentNasInfoItem.SessionCookie"] = CurrentNasInfoItem.SessionCookie;
 			}
-			pmanState["CurrentFileInfoList"] = CurrentFileInfoList;
-			pmanState["SelectFileInfo"] = SelectFileInfo;
-			pmanState["CurrentFilePivotIndex"] = CurrentFilePivotIndex;
-			pmanState["CurrentPicturesInfo"] = CurrentPicturesInfo;
+			state["CurrentFileInfoList"] = CurrentFileInfoList;
+			state["SelectFileInfo"] = SelectFileInfo;
+			state["CurrentFilePivotIndex"] = CurrentFilePivotIndex;
+			state["CurrentPicturesInfo"] = CurrentPicturesInfo;
 			if ( CurrentNasConnection != null )
 			{
 				CurrentNasConnection.Dispose();
@@ -107,14 +107,14 @@ namespace WebAxsW.Models
 
 		public void Closing()
 		{
-			IDictionary<string, object> pmanState = PhoneApplicationService.Current.State;
-			pmanState.Remove( "CurrentNasInfoIndex" );
-			pmanState.Remove( "CurrentNasInfoItem" );
-			pmanState.Remove( "CurrentNasInfoItem.SessionCookie" );
-			pmanState.Remove( "CurrentFileInfoList" );
-			pmanState.Remove( "SelectFileInfo" );
-			pmanState.Remove( "CurrentFilePivotIndex" );
-			pmanState.Remove( "CurrentPicturesInfo" );
+			IDictionary<string, object> state = PhoneApplicationService.Current.State;
+			state.Remove( "CurrentNasInfoIndex" );
+			state.Remove( "CurrentNasInfoItem" );
+			state.Remove( "CurrentNasInfoItem.SessionCookie" );
+			state.Remove( "CurrentFileInfoList" );
+			state.Remove( "SelectFileInfo" );
+			state.Remove( "CurrentFilePivotIndex" );
+			state.Remove( "CurrentPicturesInfo" );
 		}
 	}
 }

@@ -99,11 +99,9 @@ namespace WebAxsW.Net
                 if (Succeeded)
                 {
                     // ls の結果を解析します。
-                    System.IO.Stream stream = DownloadStream;
-
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(WebAxsLsCommand.LsResult[]));
 
-                    this.Results = (WebAxsLsCommand.LsResult[])serializer.ReadObject(stream);
+                    this.Results = (WebAxsLsCommand.LsResult[])serializer.ReadObject(DownloadStream);
                 }
             }
             catch (Exception)
