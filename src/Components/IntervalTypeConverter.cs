@@ -19,15 +19,15 @@ namespace WebAxsW.Components
 		/// <returns>ピッカーリストの添え字を返します。</returns>
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			int value2 = (int) value;
+			int seconds = (int) value;
 
-			var model = App.Model.Config .SettingInfo.SlideShowIntervals ;
-			var array  = from m  in model  where  m==value2  select m;
-			if (array != null && array.Count() > 0)
+			var intervals = App.Model.Config .SettingInfo.SlideShowIntervals ;
+			var q  = from m  in intervals  where  m==seconds  select m;
+			if (q != null && q.Count() > 0)
 			{
-				return model.IndexOf( array.First()); 
+				return intervals.IndexOf( q.First()); 
 			}
-			return (int)0;
+			return 0;
 		}
 
 		/// <summary>
@@ -40,15 +40,15 @@ namespace WebAxsW.Components
 		/// <returns>設定ファイルの秒単位整数値を返します。</returns>
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			int value2 = (int)value;
-			var model = App.Model.Config.SettingInfo.SlideShowIntervals;
-			if (value2 > 0 && value2 < model.Count ())
+			int index = (int)value;
+			var intervals = App.Model.Config.SettingInfo.SlideShowIntervals;
+			if (index > 0 && index < intervals.Count ())
 			{
-				return model [value2];
+				return intervals [index];
 			}
 			else
 			{
-				return model[0];	// 不正な値だったら先頭の値に。
+				return intervals[0];	// 不正な値だったら先頭の値に。
 			}
 		}
 	}

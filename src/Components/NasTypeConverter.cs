@@ -13,7 +13,7 @@ namespace WebAxsW.Components
         {
             int nasTypeId = (int)value;
 
-            NasTypeList.ItemCollencion items = App.Model.Config.NasTypeList.Collection;
+            NasTypeList.ItemCollection items = App.Model.Config.NasTypeList.Collection;
             IEnumerable<NasTypeItem> q =
                 from t in items
                 where t.Id == nasTypeId
@@ -31,7 +31,7 @@ namespace WebAxsW.Components
         {
             int index = (int)value;
 
-            NasTypeList.ItemCollencion items = App.Model.Config.NasTypeList.Collection;
+            NasTypeList.ItemCollection items = App.Model.Config.NasTypeList.Collection;
             if (index > 0 && index < items.Count())
             {
                 return items[index].Id;

@@ -12,8 +12,8 @@ namespace WebAxsW.Controls
 						if (o == null) {
 								return null;
 						}
-						int control = VisualTreeHelper.GetChildrenCount(o);
-						for (int i = 0; i < control; i++) {
+						int childCount = VisualTreeHelper.GetChildrenCount(o);
+						for (int i = 0; i < childCount; i++) {
 								DependencyObject child = VisualTreeHelper.GetChild(o, i);
 								if (child is T) {
 										return (T)child;

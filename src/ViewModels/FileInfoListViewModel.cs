@@ -17,7 +17,7 @@ namespace WebAxsW.ViewModels
 				/// <summary>
 				/// アイテムコレクションクラスです。
 				/// </summary>
-				public class ItemCollencion : ObservableCollection<FileInfoItemViewModel>
+				public class ItemCollection : ObservableCollection<FileInfoItemViewModel>
 				{
 				}
 				
@@ -25,7 +25,7 @@ namespace WebAxsW.ViewModels
 				/// 全項目のアイテムコレクションを取得または設定します。
 				/// </summary>
 				[DataMember]
-				public ItemCollencion All
+				public ItemCollection All
 				{
 						get { return _all; }
 						set
@@ -37,13 +37,13 @@ namespace WebAxsW.ViewModels
 						}
 				}
 				[IgnoreDataMember]
-				private ItemCollencion _all;
+				private ItemCollection _all;
 				
 				/// <summary>
 				/// タイル数を制限した全項目のアイテムコレクションを取得または設定します。
 				/// </summary>
 				[DataMember]
-				public ItemCollencion LimitAll
+				public ItemCollection LimitAll
 				{
 						get { return _limitAll; }
 						set
@@ -55,13 +55,13 @@ namespace WebAxsW.ViewModels
 						}
 				}
 				[IgnoreDataMember]
-				private ItemCollencion _limitAll;
+				private ItemCollection _limitAll;
 				
 				/// <summary>
 				/// 画像項目のアイテムコレクションを取得または設定します。
 				/// </summary>
 				[IgnoreDataMember]
-				public ItemCollencion Pictures
+				public ItemCollection Pictures
 				{
 						get { return _pictures; }
 						set
@@ -73,13 +73,13 @@ namespace WebAxsW.ViewModels
 						}
 				}
 				[IgnoreDataMember]
-				ItemCollencion _pictures;
+				ItemCollection _pictures;
 				
 				/// <summary>
 				/// タイル数を制限した画像項目のアイテムコレクションを取得または設定します。
 				/// </summary>
 				[IgnoreDataMember]
-				public ItemCollencion LimitPictures
+				public ItemCollection LimitPictures
 				{
 						get { return _limitPictures; }
 						set
@@ -91,13 +91,13 @@ namespace WebAxsW.ViewModels
 						}
 				}
 				[IgnoreDataMember]
-				ItemCollencion _limitPictures;
+				ItemCollection _limitPictures;
 				
 				/// <summary>
 				/// 映像項目のアイテムコレクションを取得または設定します。
 				/// </summary>
 				[IgnoreDataMember]
-				public ItemCollencion Videos
+				public ItemCollection Videos
 				{
 						get { return _videos; }
 						set
@@ -109,13 +109,13 @@ namespace WebAxsW.ViewModels
 						}
 				}
 				[IgnoreDataMember]
-				private ItemCollencion _videos;
+				private ItemCollection _videos;
 				
 				/// <summary>
 				/// 音楽項目のアイテムコレクションを取得または設定します。
 				/// </summary>
 				[IgnoreDataMember]
-				public ItemCollencion Music
+				public ItemCollection Music
 				{
 						get { return _music; }
 						set
@@ -127,7 +127,7 @@ namespace WebAxsW.ViewModels
 						}
 				}
 				[IgnoreDataMember]
-				private ItemCollencion _music;
+				private ItemCollection _music;
 				
 				/// <summary>
 				/// フォルダのパスを取得または設定します。
@@ -216,7 +216,7 @@ namespace WebAxsW.ViewModels
 				/// </summary>
 				public FileInfoListViewModel()
 				{
-						_all = new ItemCollencion();
+						_all = new ItemCollection();
 						HasSubCollection = false;
 				}
 				
@@ -230,19 +230,19 @@ namespace WebAxsW.ViewModels
 				{
 						// 未生成のコレクションを生成する
 						if (_limitAll == null) {
-								_limitAll = new ItemCollencion();
+								_limitAll = new ItemCollection();
 						}
 						if (_pictures == null) {
-								_pictures = new ItemCollencion();
+								_pictures = new ItemCollection();
 						}
 						if (_limitPictures == null) {
-								_limitPictures = new ItemCollencion();
+								_limitPictures = new ItemCollection();
 						}
 						if (_videos == null) {
-								_videos = new ItemCollencion();
+								_videos = new ItemCollection();
 						}
 						if (_music == null) {
-								_music = new ItemCollencion();
+								_music = new ItemCollection();
 						}
 						
 						var dict = App.Model.Config.FileTypeList.TypeDictionary;

@@ -470,11 +470,11 @@ namespace WebAxsW.ViewModels
         /// <returns>アイコン画像</returns>
         private BitmapImage GetIcon()
         {
-            Dictionary<int, NasTypeItem> collection = App.Model.Config.NasTypeList.TypeDictionary;
+            Dictionary<int, NasTypeItem> typeDictionary = App.Model.Config.NasTypeList.TypeDictionary;
             
-            if (collection.ContainsKey(this.TypeId))
+            if (typeDictionary.ContainsKey(this.TypeId))
             {
-                return collection[this.TypeId].Icon;
+                return typeDictionary[this.TypeId].Icon;
             }
 
             return null;

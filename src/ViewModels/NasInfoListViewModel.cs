@@ -17,7 +17,7 @@ namespace WebAxsW.ViewModels
         /// 台帳データの永続化 
         /// </summary>
         [DataMember]
-        public ItemCollencion Collection 
+        public ItemCollection Collection 
         {
             get { return _collection; }
             set
@@ -30,14 +30,14 @@ namespace WebAxsW.ViewModels
             }
         }
         [IgnoreDataMember]
-        private ItemCollencion _collection;
+        private ItemCollection _collection;
 
         /// <summary>
         /// コンストラクタ 
         /// </summary>
         public NasInfoListViewModel()
         {
-            _collection = new ItemCollencion();
+            _collection = new ItemCollection();
         }
 
         /// <summary>
@@ -95,12 +95,12 @@ namespace WebAxsW.ViewModels
         /// <summary>
         /// 台帳データコレクションクラス 
         /// </summary>
-        public class ItemCollencion : ObservableCollection<NasInfoItemViewModel>
+        public class ItemCollection : ObservableCollection<NasInfoItemViewModel>
         {
             /// <summary>
             /// コンストラクタ 
             /// </summary>
-            public ItemCollencion()
+            public ItemCollection()
                 : base()
             {
             }
