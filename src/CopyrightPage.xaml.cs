@@ -45,9 +45,9 @@ namespace WebAxsW
             {
                 XElement copyright = XElement.Load("Config/Copyright.xml");
 
-                string strElem= (string)copyright;
+                string copyrightText = (string)copyright;
 
-                Browser.NavigateToString(strElem);
+                Browser.NavigateToString(copyrightText);
             }
             catch (Exception)
             {

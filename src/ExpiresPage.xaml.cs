@@ -49,8 +49,8 @@ namespace WebAxsW
 							ApplicationBarIconButton doneButton = ApplicationBar.Buttons[0] as ApplicationBarIconButton;
 							doneButton.Text = WebAxsW.Resources.AppResources.BUTTON_DONE;
 							
-							ApplicationBarIconButton closeButton = ApplicationBar.Buttons[1] as ApplicationBarIconButton;
-							closeButton.Text = WebAxsW.Resources.AppResources.BUTTON_CANCEL;
+							ApplicationBarIconButton cancelButton = ApplicationBar.Buttons[1] as ApplicationBarIconButton;
+							cancelButton.Text = WebAxsW.Resources.AppResources.BUTTON_CANCEL;
 
 							state["Result"] = "Cancel";
 

@@ -168,7 +168,7 @@ namespace WebAxsW
             var expiresDay = 1;
             var selectedIndex = -1;
             if (state.ContainsKey("Expires"))
-                doShared = ReturnedFormExpires(out expiresDay, out selectedIndex);
+                doShared = ReturnedFromExpires(out expiresDay, out selectedIndex);
 
             // テキスト確認ページ
             if (state.ContainsKey("Text"))
@@ -180,7 +180,7 @@ namespace WebAxsW
             var selectPath = "";
             List<int> selectedIndexes = null;
             if (state.ContainsKey("SelectPath"))
-                isSelectFolder = ReturnedFormSelectFolder(out isCopyMode, out selectPath, out selectedIndexes);
+                isSelectFolder = ReturnedFromSelectFolder(out isCopyMode, out selectPath, out selectedIndexes);
 
             // 最初からだった場合はすべて読み直し。
             // そうでなければ処理済みのファイルリストを表示するだけ
@@ -230,8 +230,7 @@ namespace WebAxsW
                     {
                         Dispatcher.BeginInvoke(() =>
                         {
-                            var strMsg = AppResources.TEXT_FILEALREADYEXISTS;
-                            MessageBox.Show(strMsg, AppResources.CAPTION_ERROR, MessageBoxButton.OK);
+                            MessageBox.Show(AppResources.TEXT_FILEALREADYEXISTS, AppResources.CAPTION_ERROR, MessageBoxButton.OK);
                             Thumbnail_Restart();
                         });
                     }
@@ -275,10 +274,9 @@ namespace WebAxsW
                             selectPaths.Add(item.Path);
 
                             // 上書きされるかどうかのチェック
-                            foreach (var value in oldSelectFileInfo.All)
+                            foreach (var existingItem in oldSelectFileInfo.All)
                             {
-                                var comp = string.Compare(item.Name, value.Name, true);
-                                if (comp == 0)
+                                if (string.Compare(item.Name, existingItem.Name, true) == 0)
                                     overwriteNames.Add(item.Name);
                             }
                         }
@@ -440,8 +438,7 @@ namespace WebAxsW
                 // 同じフォルダ名もしくはファイル名が検出されたかどうか
                 foreach (var item in App.Model.CurrentFileInfoList[_index].All)
                 {
-                    var comp = string.Compare(inputName, item.Name, true);
-                    if (comp == 0)
+                    if (string.Compare(inputName, item.Name, true) == 0)
                     {
                         if (item.IsDirectory)
                             isSameFolder = true;
@@ -458,7 +455,7 @@ namespace WebAxsW
         }
 
         // ページからの戻りで処理が必要かどうか取得
-        private bool ReturnedFormExpires(out int expiresDay, out int selectedIndex)
+        private bool ReturnedFromExpires(out int expiresDay, out int selectedIndex)
         {
             var ret = false;
             var state = PhoneApplicationService.Current.State;
@@ -479,7 +476,7 @@ namespace WebAxsW
         }
 
         // ページからの戻りで処理が必要かどうか取得
-        private bool ReturnedFormSelectFolder(out bool isCopyMode, out string selectPath, out List<int> selectedIndexes)
+        private bool ReturnedFromSelectFolder(out bool isCopyMode, out string selectPath, out List<int> selectedIndexes)
         {
             var ret = false;
             var state = PhoneApplicationService.Current.State;
@@ -671,9 +668,7 @@ namespace WebAxsW
 
             if (_isEditMode)
             {
-                var fileList = FileList;
-
-                var count = fileList.SelectedItems.Count;
+                var count = FileList.SelectedItems.Count;
                 SelectedText.Text = string.Format(AppResources.FORMAT_SELECTED, count);
                 ShareButton.IsEnabled = (count == 1);
                 RenameButton.IsEnabled = (count == 1 && NasInfo.IsLogin);
@@ -1163,15 +1158,15 @@ namespace WebAxsW
         // 共有コマンド
         private void SharedUrl_Start(object param)
         {
-            var tokenV = (object[])param;
+            var shareParams = (object[])param;
 
-            var isSendMail = (bool)tokenV[0];
-            var item = (FileInfoItemViewModel)tokenV[1];
-            var ttl = (int)tokenV[2];
+            var isSendMail = (bool)shareParams[0];
+            var item = (FileInfoItemViewModel)shareParams[1];
+            var ttl = (int)shareParams[2];
 
             var command = NasConn.SharedUrl_GetCommand();
             command.NasConnectionFinished += SharedUrl_Finished;
-            command.NextProcessParam = tokenV;
+            command.NextProcessParam = shareParams;
 
             NasConn.SharedUrl_Execute(command, item, ttl);
         }
@@ -1195,9 +1190,9 @@ namespace WebAxsW
             {
                 var item = e.FileInfoItem;
                 item.Url = e.Text;
-                var tokenV = (object[])command.NextProcessParam;
-                var isSendMail = (bool)tokenV[0];
-                var ttl = (int)tokenV[2];
+                var shareParams = (object[])command.NextProcessParam;
+                var isSendMail = (bool)shareParams[0];
+                var ttl = (int)shareParams[2];
 
                 // 共有URLをメールで送信
                 if (isSendMail)
@@ -1392,23 +1387,23 @@ namespace WebAxsW
         // ファイル移動コマンド
         private void Move_Start(object param)
         {
-            var tokenV = (object[])param;
+            var moveParams = (object[])param;
 
             var command = NasConn.Move_GetCommand();
             command.NasConnectionFinished += Move_Finished;
 
             // List<string>で複数指定だと動かないため、チェーン実行する
-            var fromPaths = (List<string>)tokenV[0];
+            var fromPaths = (List<string>)moveParams[0];
 
             var fromPath = fromPaths[0];
             fromPaths.RemoveAt(0);
             var fromPathV = new List<string>();
             fromPathV.Add(fromPath);
 
-            var toPath = (string)tokenV[1];
+            var toPath = (string)moveParams[1];
 
             // 実行情報を設定
-            command.NextProcessParam = tokenV;
+            command.NextProcessParam = moveParams;
 
             NasConn.Move_Execute(command, fromPathV, toPath);
         }
@@ -1490,22 +1485,22 @@ namespace WebAxsW
         // ファイルコビーコマンド
         private void Copy_Start(object param)
         {
-            var tokenV = (object[])param;
+            var copyParams = (object[])param;
 
             var command = NasConn.Copy_GetCommand();
             command.NasConnectionFinished += Copy_Finished;
 
             // List<string>で複数指定だと動かないため、チェーン実行する
-            var fromPaths = (List<string>)tokenV[0];
+            var fromPaths = (List<string>)copyParams[0];
             var fromPath = fromPaths[0];
             fromPaths.RemoveAt(0);
             var fromPathV = new List<string>();
             fromPathV.Add(fromPath);
 
-            var toPath = (string)tokenV[1];
+            var toPath = (string)copyParams[1];
 
             // 実行情報を設定
-            command.NextProcessParam = tokenV;
+            command.NextProcessParam = copyParams;
 
             NasConn.Copy_Execute(command, fromPathV, toPath);
         }
@@ -1681,15 +1676,15 @@ namespace WebAxsW
         private void File_Start(object param)
         {
             // 実行情報取得
-            var tokenV = (object[])param;
-            var isViewText = (bool)tokenV[0];
-            var item = (FileInfoItemViewModel)tokenV[1];
+            var fileParams = (object[])param;
+            var isViewText = (bool)fileParams[0];
+            var item = (FileInfoItemViewModel)fileParams[1];
 
             var command = NasConn.File_GetCommand();
             command.NasConnectionFinished += File_Finished;
 
             // 表示情報を設定
-            command.NextProcessParam = tokenV;
+            command.NextProcessParam = fileParams;
 
             NasConn.File_Execute(command, item, new MemoryStream());
         }
@@ -1713,9 +1708,9 @@ namespace WebAxsW
             {
                 // 実行情報を取得
                 var item = e.FileInfoItem;
-                var tokenV = (object[])command.NextProcessParam;
+                var fileParams = (object[])command.NextProcessParam;
 
-                var isViewText = (bool)tokenV[0];
+                var isViewText = (bool)fileParams[0];
                 // テキスト表示
                 if (isViewText)
                 {
@@ -1808,8 +1803,8 @@ namespace WebAxsW
             ApplicationBar.IsVisible = false;
             var state = PhoneApplicationService.Current.State;
             state["Text"] = contents;
-            var strPath = string.Format("/TextPage.xaml?title={0}", HttpWebClientBase.EscapePath(item.Name));
-            NavigationService.Navigate(new Uri(strPath, UriKind.Relative));
+            var uri = string.Format("/TextPage.xaml?title={0}", HttpWebClientBase.EscapePath(item.Name));
+            NavigationService.Navigate(new Uri(uri, UriKind.Relative));
         }
 
         // モード変更
@@ -2035,8 +2030,8 @@ namespace WebAxsW
                     var limit = App.Model.Settings.FileSizeLimit;
                     if (limit > 0)
                     {
-                        var size = (decimal)limit * 1024 * 1024;
-                        if (item.Size > size)
+                        var limitBytes = (decimal)limit * 1024 * 1024;
+                        if (item.Size > limitBytes)
                         {
                             MessageBox.Show(string.Format(AppResources.TEXT_OVERSIZELIMIT, limit), AppResources.CAPTION_NOTICE, MessageBoxButton.OK);
                             return;
@@ -2110,8 +2105,8 @@ namespace WebAxsW
                         pos = url.IndexOf('/', pos + 5);
                         if (pos != -1)
                         {
-                            var item2 = url.Substring(pos + 1);
-                            url = url.Substring(0, pos + 1) + HttpWebClientBase.EscapeData(item2, true);
+                            var fileName = url.Substring(pos + 1);
+                            url = url.Substring(0, pos + 1) + HttpWebClientBase.EscapeData(fileName, true);
                         }
                     }
                     _webBrowserTask.URL = url;

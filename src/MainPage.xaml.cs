@@ -523,10 +523,10 @@ namespace WebAxsW
 		/// <summary>
 		/// ビュー (Edit/Normal) に合わせて各部品を調整します。
 		/// </summary>
-		/// <param name="isView"></param>
-		private void ViewActionPanel(bool isView)
+		/// <param name="isEdit"></param>
+		private void ViewActionPanel(bool isEdit)
 		{
-			if (isView)
+			if (isEdit)
 			{
 				// 画面の向きに応じて ActionPanel の表示位置を切り替え
 				if (Orientation == PageOrientation.PortraitUp || Orientation == PageOrientation.PortraitDown)

@@ -48,7 +48,7 @@ namespace WebAxsW
                 return App.Model.CurrentNasConnection;
             }
         }
-        private FileInfoListViewModel.ItemCollencion FileInfoCollection
+        private FileInfoListViewModel.ItemCollection FileInfoCollection
         {
             get
             {
@@ -160,18 +160,15 @@ namespace WebAxsW
 
             _isDisconnecting = false;
 
-            // 状態を保存するのにphoneappservicestateを利用可能
-            var stateOean = PhoneApplicationService.Current.State;
-
             // 初回画面遷移時のみ処理
             if (_isFirst)
             {
-                IDictionary<string, string> q = NavigationContext.QueryString;
+                IDictionary<string, string> queryString = NavigationContext.QueryString;
                 // http QueryString は utf-8
-                _index = int.Parse(q["index"]);
-                _path = HttpWebClientBase.UnescapePath(q["path"]);
+                _index = int.Parse(queryString["index"]);
+                _path = HttpWebClientBase.UnescapePath(queryString["path"]);
                 // 開始画像のインデックス
-                _startPictureIndex = int.Parse(q["startPictureIndex"]);
+                _startPictureIndex = int.Parse(queryString["startPictureIndex"]);
 
                 // ApplicationBarアイコンボタンによる Slideshow
                 var slideshowButton = ApplicationBar.Buttons[0] as ApplicationBarIconButton;
@@ -405,9 +402,9 @@ namespace WebAxsW
 
         private void SaveImageMenu_Click(object sender, EventArgs e)
         {
-            byte[] bt = PicturesInfo.PictureData[PicturesInfo.CenterPictureIndex];
+            byte[] pictureData = PicturesInfo.PictureData[PicturesInfo.CenterPictureIndex];
 
-            if (bt == null)
+            if (pictureData == null)
             {
                 MessageBox.Show(AppResources.TEXT_IMAGENOTRETRIEVED, AppResources.CAPTION_NOTICE, MessageBoxButton.OK);
                 return;
@@ -418,7 +415,7 @@ namespace WebAxsW
             try
             {
                 MediaLibrary lib = new MediaLibrary();
-                lib.SavePicture(fiItem.Name, bt);
+                lib.SavePicture(fiItem.Name, pictureData);
 
                 MessageBox.Show(AppResources.TEXT_SAVEDIMAGE, AppResources.CAPTION_INFORMATION, MessageBoxButton.OK);
             }
@@ -847,13 +844,13 @@ namespace WebAxsW
                         {
                             MemoryStream ms = downloadStream as MemoryStream;
 
-                            byte[] bt = ms.ToArray();
-                            BitmapImage bi = new BitmapImage();
-                            bi.SetSource(ms);
+                            byte[] pictureData = ms.ToArray();
+                            BitmapImage bitmap = new BitmapImage();
+                            bitmap.SetSource(ms);
                             foreach (int pictureIndex in pictureIndexes)
                             {
-                                PicturesInfo.PictureData[pictureIndex] = bt;
-                                PicturesInfo.SetPictureImage(pictureIndex, bi);
+                                PicturesInfo.PictureData[pictureIndex] = pictureData;
+                                PicturesInfo.SetPictureImage(pictureIndex, bitmap);
                             }
                         }
                     }
@@ -1096,43 +1093,43 @@ namespace WebAxsW
                 outY = (height - GetCenterPanel().Height) / 2;
             }
 
-            double ta = 0, tb = 0;
-            double dDistanceX = 0, dDistanceY = 0;
+            double durationX = 0, durationY = 0;
+            double targetX = 0, targetY = 0;
 
             if (e.HorizontalVelocity < 0)
             {
-                dDistanceX = xOffset - outX;
+                targetX = xOffset - outX;
             }
             else
             {
-                dDistanceX = xOffset + outX;
+                targetX = xOffset + outX;
             }
-            ta = Math.Abs(dDistanceX - _imagePosition.X) / Math.Abs(e.HorizontalVelocity) * 5.0;
+            durationX = Math.Abs(targetX - _imagePosition.X) / Math.Abs(e.HorizontalVelocity) * 5.0;
 
             if (e.VerticalVelocity < 0)
             {
-                dDistanceY = yOffset - outY;
+                targetY = yOffset - outY;
             }
             else
             {
-                dDistanceY = yOffset + outY;
+                targetY = yOffset + outY;
             }
-            tb = Math.Abs(dDistanceY - _imagePosition.Y) / Math.Abs(e.VerticalVelocity) * 5.0;
+            durationY = Math.Abs(targetY - _imagePosition.Y) / Math.Abs(e.VerticalVelocity) * 5.0;
 
-            ta = Math.Abs(ta);
-            if (ta < 0.1)
+            durationX = Math.Abs(durationX);
+            if (durationX < 0.1)
             {
-                ta = 0.1;
+                durationX = 0.1;
             }
-            tb = Math.Abs(tb);
-            if (tb < 0.1)
+            durationY = Math.Abs(durationY);
+            if (durationY < 0.1)
             {
-                tb = 0.1;
+                durationY = 0.1;
             }
-            double duration = ta;
-            if (ta < tb)
+            double duration = durationX;
+            if (durationX < durationY)
             {
-                duration = tb;
+                duration = durationY;
             }
             if (duration > MAXTIME_FLICK)
             {
@@ -1146,8 +1143,8 @@ namespace WebAxsW
             if (e.HorizontalVelocity != 0)
             {
                 DoubleAnimation da = new DoubleAnimation();
-                da.Duration = new Duration(TimeSpan.FromSeconds(ta));
-                if (ta < MAXTIME_FLICK)
+                da.Duration = new Duration(TimeSpan.FromSeconds(durationX));
+                if (durationX < MAXTIME_FLICK)
                 {
                     BackEase backEase = new BackEase();
                     backEase.EasingMode = EasingMode.EaseOut;
@@ -1165,13 +1162,13 @@ namespace WebAxsW
                 sb.Children.Add(da);
                 Storyboard.SetTarget(da, image.RenderTransform as CompositeTransform);
                 Storyboard.SetTargetProperty(da, new PropertyPath("(TranslateX)"));
-                da.To = dDistanceX;
+                da.To = targetX;
             }
             if (e.VerticalVelocity != 0)
             {
                 DoubleAnimation da = new DoubleAnimation();
-                da.Duration = new Duration(TimeSpan.FromSeconds(tb));
-                if (tb < MAXTIME_FLICK)
+                da.Duration = new Duration(TimeSpan.FromSeconds(durationY));
+                if (durationY < MAXTIME_FLICK)
                 {
                     BackEase backEase = new BackEase();
                     backEase.EasingMode = EasingMode.EaseOut;
@@ -1189,7 +1186,7 @@ namespace WebAxsW
                 sb.Children.Add(da);
                 Storyboard.SetTarget(da, image.RenderTransform as CompositeTransform);
                 Storyboard.SetTargetProperty(da, new PropertyPath("(TranslateY)"));
-                da.To = dDistanceY;
+                da.To = targetY;
             }
 
             if (sb.Children.Count == 0)
@@ -1548,14 +1545,14 @@ namespace WebAxsW
 
             LockOrientation();
 
-            bool isAnimeationRight = false;
+            bool isAnimationRight = false;
             bool isPictureChange = false;
             double left = Canvas.GetLeft(GetCenterPanel());
 
             if (left < 0)
             {
                 // マイナス位置表示中 
-                isAnimeationRight = true;
+                isAnimationRight = true;
                 if (isNextFlip)
                 {
                     // 右へフリップ 表示変更あり
@@ -1576,30 +1573,30 @@ namespace WebAxsW
                 isPictureChange = true;
                 if (isNextFlip)
                 {
-                    isAnimeationRight = true;
+                    isAnimationRight = true;
                 }
             }
 
-            _flipPictureSb = MakeFlipStoryboard(isNextFlip, isAnimeationRight);
+            _flipPictureSb = MakeFlipStoryboard(isNextFlip, isAnimationRight);
             _flipPictureSb.Completed += delegate(object sender, EventArgs args)
             {
                 if (isPictureChange)
                 {
                     int willChangeIndex;
                     int newFileInfoIndex;
-                    int newCenterPicturenIndex;
+                    int newCenterPictureIndex;
 
                     if (isNextFlip)
                     {
                         willChangeIndex = PicturesInfo.LeftPictureIndex;
                         newFileInfoIndex = PicturesInfo.GetNextFileInfoIndex(PicturesInfo.FileInfoIndex[PicturesInfo.RightPictureIndex]);
-                        newCenterPicturenIndex = PicturesInfo.RightPictureIndex;
+                        newCenterPictureIndex = PicturesInfo.RightPictureIndex;
                     }
                     else
                     {
                         willChangeIndex = PicturesInfo.RightPictureIndex;
                         newFileInfoIndex = PicturesInfo.GetBackFileInfoIndex(PicturesInfo.FileInfoIndex[PicturesInfo.LeftPictureIndex]);
-                        newCenterPicturenIndex = PicturesInfo.LeftPictureIndex;
+                        newCenterPictureIndex = PicturesInfo.LeftPictureIndex;
                     }
 
                     int oldIndex = PicturesInfo.FileInfoIndex[willChangeIndex];
@@ -1626,16 +1623,16 @@ namespace WebAxsW
                     PicturesInfo.FileInfoIndex[willChangeIndex] = newFileInfoIndex;
                     PicturesInfo.SetPictureImage(willChangeIndex, FileInfoCollection[newFileInfoIndex].Icon);
                     // 新しく表示する画像のインデックスへ
-                    PicturesInfo.CenterPictureIndex = newCenterPicturenIndex;
+                    PicturesInfo.CenterPictureIndex = newCenterPictureIndex;
 
                     // タイトルバーの表示情報
                     ApplicationTitle.Text = string.Format("{0}/{1}", PicturesInfo.FileInfoIndex[PicturesInfo.CenterPictureIndex] + 1, App.Model.CurrentFileInfoList[_index].Pictures.Count);
 
                     // Picture_Finishedなどの呼び出しを待たず、ここでも表示変更必要な確認する
-                    int newCenterfileInfoIndex = PicturesInfo.FileInfoIndex[newCenterPicturenIndex];
-                    if (PicturesInfo.ConnInfo.ContainsKey(newCenterfileInfoIndex))
+                    int newCenterFileInfoIndex = PicturesInfo.FileInfoIndex[newCenterPictureIndex];
+                    if (PicturesInfo.ConnInfo.ContainsKey(newCenterFileInfoIndex))
                     {
-                        PicturesViewModel.Connection newConnInfo = PicturesInfo.ConnInfo[newCenterfileInfoIndex];
+                        PicturesViewModel.Connection newConnInfo = PicturesInfo.ConnInfo[newCenterFileInfoIndex];
                         CenterPictureProc(newConnInfo);
                     }
 
@@ -1686,9 +1683,9 @@ namespace WebAxsW
         /// パネル移動ストーリーボードを作成
         /// </summary>
         /// <param name="isNextFlip">true:右へフリップ false:左へフリップ</param>
-        /// <param name="isAnimeationRight">true-右 false-左</param>
+        /// <param name="isAnimationRight">true-右 false-左</param>
         /// <returns>ストーリーボードオブジェクト</returns>
-        private Storyboard MakeFlipStoryboard(bool isNextFlip, bool isAnimeationRight)
+        private Storyboard MakeFlipStoryboard(bool isNextFlip, bool isAnimationRight)
         {
             int[] animeIndex = new int[2];
             double[] moveLeft = new double[2];
@@ -1696,7 +1693,7 @@ namespace WebAxsW
             animeIndex[0] = PicturesInfo.CenterPictureIndex;
             int changeIndex;
             double changeLeft;
-            if (isAnimeationRight)
+            if (isAnimationRight)
             {
                 animeIndex[1] = PicturesInfo.RightPictureIndex;
                 changeIndex = PicturesInfo.LeftPictureIndex;

@@ -83,9 +83,9 @@ namespace WebAxsW
                 var cancelButton = ApplicationBar.Buttons[2] as ApplicationBarIconButton;
                 cancelButton.Text = AppResources.BUTTON_CANCEL;
 
-                var param = NavigationContext.QueryString;
-                _srcIndex = int.Parse(param["index"]);
-                _srcPath = HttpWebClientBase.UnescapePath(param["path"]);
+                var query = NavigationContext.QueryString;
+                _srcIndex = int.Parse(query["index"]);
+                _srcPath = HttpWebClientBase.UnescapePath(query["path"]);
                 _currentIndex = _srcIndex;
                 _currentPath = _srcPath;
 
@@ -202,8 +202,8 @@ namespace WebAxsW
             if (ListView.SelectedIndex != -1)
             {
                 ListView.SelectedIndex = -1;
-                var listBoxItem = (WebAxsW.ViewModels.FileInfoItemViewModel)e.AddedItems[0];
-                if (!listBoxItem.IsDirectory)
+                var fileInfoItem = (WebAxsW.ViewModels.FileInfoItemViewModel)e.AddedItems[0];
+                if (!fileInfoItem.IsDirectory)
                 {
                     return;
                 }
@@ -211,10 +211,10 @@ namespace WebAxsW
                 {
                     _currentPath += "/";
                 }
-                _currentPath += listBoxItem.Name;
+                _currentPath += fileInfoItem.Name;
                 _currentIndex++;
                 UpdateApplicationBar();
-                ApplicationTitle.Text = listBoxItem.Name;
+                ApplicationTitle.Text = fileInfoItem.Name;
 
                 SelectFileInfo = new WebAxsW.ViewModels.FileInfoListViewModel();
                 ViewProgress(true);

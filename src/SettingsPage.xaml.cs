@@ -42,15 +42,15 @@ namespace WebAxsW
 
             if (_isFirst)
             {
-                foreach (int arg in App.Model.Config.SettingInfo.SlideShowIntervals)
+                foreach (int interval in App.Model.Config.SettingInfo.SlideShowIntervals)
                 {
-                    string item = arg.ToString() + global::WebAxsW.Resources.AppResources.UNIT_SLIDESHOWINTERVAL;
+                    string item = interval.ToString() + global::WebAxsW.Resources.AppResources.UNIT_SLIDESHOWINTERVAL;
                     SlideShowIntervalPicker.Items.Add(item);
                 }
 
-                foreach (int arg in App.Model.Config.SettingInfo.FileSizeLimits)
+                foreach (int limit in App.Model.Config.SettingInfo.FileSizeLimits)
                 {
-                    string item = arg.ToString() + global::WebAxsW.Resources.AppResources.UNIT_FILESIZELIMIT;
+                    string item = limit.ToString() + global::WebAxsW.Resources.AppResources.UNIT_FILESIZELIMIT;
                     FileSizeLimitPicker.Items.Add(item);
                 }
                 FileSizeLimitPicker.Items.Add(global::WebAxsW.Resources.AppResources.OPTION_NOLIMIT);

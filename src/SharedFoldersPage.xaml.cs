@@ -56,18 +56,18 @@ namespace WebAxsW
 			_backKeyCancel.NavigatedTo( e );
 			_rotateTransitionExec.NavigatedTo();
 
-			IDictionary<string, object> pmanState = PhoneApplicationService.Current.State;
+			IDictionary<string, object> state = PhoneApplicationService.Current.State;
 			_isDisconnecting = false;
 			bool WaitProcess = false;
-			bool isLogin = false;
+			bool autoLogin = false;
 			if ( _isFirst )
 			{
-				ApplicationBarIconButton abib = base.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
-				abib.Text = WebAxsW.Resources.AppResources.BUTTON_UP;
-				ApplicationBarMenuItem abmi = base.ApplicationBar.MenuItems[1] as ApplicationBarMenuItem;
-				abmi.Text = WebAxsW.Resources.AppResources.MENU_SETTINGS;
+				ApplicationBarIconButton upButton = base.ApplicationBar.Buttons[0] as ApplicationBarIconButton;
+				upButton.Text = WebAxsW.Resources.AppResources.BUTTON_UP;
+				ApplicationBarMenuItem settingsMenu = base.ApplicationBar.MenuItems[1] as ApplicationBarMenuItem;
+				settingsMenu.Text = WebAxsW.Resources.AppResources.MENU_SETTINGS;
 				this.ApplicationTitle.Text = NasInfo.NasName;
-				isLogin = NasInfo.AutoLogin;
+				autoLogin = NasInfo.AutoLogin;
 				_isFirst = false;
 			}
 			UpdateListView();
@@ -75,17 +75,17 @@ namespace WebAxsW
 			{
 				App.Model.CurrentFileInfoList.RemoveRange( 1, App.Model.CurrentFileInfoList.Count - 1 );
 			}
-			if ( pmanState.ContainsKey( "RefreshSharedFolder" ) )
+			if ( state.ContainsKey( "RefreshSharedFolder" ) )
 			{
 				App.Model.CurrentFileInfoList.Clear();
-				pmanState.Remove( "RefreshSharedFolder" );
+				state.Remove( "RefreshSharedFolder" );
 			}
-			if ( pmanState.ContainsKey( "NasInfo" ) )
+			if ( state.ContainsKey( "NasInfo" ) )
 			{
-				if ( pmanState.Contains( new KeyValuePair<string, object>( "Result", "Ok" ) ) )
+				if ( state.Contains( new KeyValuePair<string, object>( "Result", "Ok" ) ) )
 				{
 					App.Model.CurrentFileInfoList.Clear();
-					NasInfoItemViewModel nasInfoItem = ( NasInfoItemViewModel )pmanState["NasInfo"];
+					NasInfoItemViewModel nasInfoItem = ( NasInfoItemViewModel )state["NasInfo"];
 					NasInfoItemViewModel nasInfo = App.Model.CurrentNasInfoItem;
 					if( nasInfoItem.User != nasInfo.User
 						|| nasInfoItem.Password != nasInfo.Password
@@ -103,8 +103,8 @@ namespace WebAxsW
 						}
 					}
 				}
-				pmanState.Remove( "Result" );
-				pmanState.Remove( "NasInfo" );
+				state.Remove( "Result" );
+				state.Remove( "NasInfo" );
 			}
 
 			UpdateApplicationBar();
@@ -115,7 +115,7 @@ namespace WebAxsW
 				ViewProgress( true );
 				Dispatcher.BeginInvoke( delegate
 				{
-					if ( isLogin )
+					if ( autoLogin )
 					{
 						Confirmation_Start( Login_Start, null, true );
 					}
@@ -247,8 +247,8 @@ namespace WebAxsW
 			{
 				base.IsEnabled = false;
 				base.ApplicationBar.IsVisible = false;
-				IDictionary<string, object> pmanState = PhoneApplicationService.Current.State;
-				pmanState["NasInfo"] = new NasInfoItemViewModel( App.Model.CurrentNasInfoItem );
+				IDictionary<string, object> state = PhoneApplicationService.Current.State;
+				state["NasInfo"] = new NasInfoItemViewModel( App.Model.CurrentNasInfoItem );
 				NavigationService.Navigate( new Uri( "/LoginPage.xaml", UriKind.Relative ) );
 			}
 			else
@@ -469,28 +469,28 @@ namespace WebAxsW
 		#region private methods
 		private void UpdateApplicationBar()
 		{
-			ApplicationBarMenuItem abmi = base.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
+			ApplicationBarMenuItem loginMenu = base.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem;
 			if ( NasInfo.IsLogin == false )
 			{
-				abmi.Text = WebAxsW.Resources.AppResources.MENU_LOGIN;
+				loginMenu.Text = WebAxsW.Resources.AppResources.MENU_LOGIN;
 			}
 			else
 			{
-				abmi.Text = WebAxsW.Resources.AppResources.MENU_LOGOUT;
+				loginMenu.Text = WebAxsW.Resources.AppResources.MENU_LOGOUT;
 			}
 		}
 
 		private void UpdateListView()
 		{
-			ApplicationBarIconButton abib =
+			ApplicationBarIconButton viewButton =
 				base.ApplicationBar.Buttons[1] as ApplicationBarIconButton;
 			if ( App.Model.Settings.IconView )
 			{
 				this.ListView.Visibility = Visibility.Collapsed;
 				this.IconView.Visibility = Visibility.Visible;
 				_folderList = this.IconView;
-				abib.Text = WebAxsW.Resources.AppResources.BUTTON_LISTVIEW;
-				abib.IconUri = new Uri( "/Icons/appbar.listview.rest.png", UriKind.Relative );
+				viewButton.Text = WebAxsW.Resources.AppResources.BUTTON_LISTVIEW;
+				viewButton.IconUri = new Uri( "/Icons/appbar.listview.rest.png", UriKind.Relative );
 				if ( _restoreVerticalOffsetIcon != 0 )
 				{
 					IconView.FindChild<ScrollViewer>().ScrollToVerticalOffset( _restoreVerticalOffsetIcon );
@@ -502,8 +502,8 @@ namespace WebAxsW
 				this.IconView.Visibility = Visibility.Collapsed;
 				this.ListView.Visibility = Visibility.Visible;
 				_folderList = this.ListView;
-				abib.Text = WebAxsW.Resources.AppResources.BUTTON_ICONVIEW;
-				abib.IconUri = new Uri( "/Icons/appbar.iconview.rest.png", UriKind.Relative );
+				viewButton.Text = WebAxsW.Resources.AppResources.BUTTON_ICONVIEW;
+				viewButton.IconUri = new Uri( "/Icons/appbar.iconview.rest.png", UriKind.Relative );
 				if ( _restoreVerticalOffsetList != 0 )
 				{
 					ListView.FindChild<ScrollViewer>().ScrollToVerticalOffset( _restoreVerticalOffsetList );

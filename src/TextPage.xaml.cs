@@ -51,8 +51,6 @@ namespace WebAxsW
             // 回転時の演出を初期化する
             _rotateTransitionExec.NavigatedTo();
 
-            IDictionary<String, object> state = PhoneApplicationService.Current.State;
-
             if (_isFirst == true)
             {
                 IDictionary<String, String> queryString = this.NavigationContext.QueryString;
