@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WebAxsW.Tests
 {
-    // Issue 6's jobs as a user does them through the phone, against NasFolder's NAS: connect, log in and out, browse.
+    // The browsing jobs as a user does them through the phone, against NasFolder's NAS: connect, log in and out, browse.
     public class BrowseJobsTests : IDisposable
     {
         static readonly string LoginMenu = "[LoginMenu: " + AppResources.MENU_LOGIN + "]";

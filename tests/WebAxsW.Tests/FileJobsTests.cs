@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WebAxsW.Tests
 {
-    // Issue 7's jobs as a user does them through the phone, in NasFolder's share photos (0 zeta, 1 beach.jpg, 2 notes.txt):
+    // The file jobs as a user does them through the phone, in NasFolder's share photos (0 zeta, 1 beach.jpg, 2 notes.txt):
     // add folder, rename, delete, copy, move, share by mail, refresh thumbnails, and what a logged-out user may do.
     public class FileJobsTests : IDisposable
     {

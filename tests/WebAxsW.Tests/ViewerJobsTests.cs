@@ -14,7 +14,7 @@ using Xunit;
 
 namespace WebAxsW.Tests
 {
-    // Issue 8's jobs through the phone against NasFolder's NAS: pictures, text, video/music, documents, suspend and resume.
+    // The viewer jobs through the phone against NasFolder's NAS: pictures, text, video/music, documents, suspend and resume.
     // Added here: photos/cat.png, dog.jpg, eel.gif (four pictures with beach.jpg), u16.txt, "a b#1&ü.pdf"; music/song.mp3, clip.mp4.
     public class ViewerJobsTests : IDisposable
     {
