@@ -43,7 +43,7 @@ namespace WebAxsW.Net
 				/// </summary>
 				public void Terminate()
 				{
-						if (ContentStream == null) {
+						if (ContentStream != null) {
 								ContentStream.Dispose();
 								ContentStream = null;
 						}
