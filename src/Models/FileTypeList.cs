@@ -49,7 +49,7 @@ namespace WebAxsW.Models
             String[] nameParts = name.Split('.');
             String ext = nameParts[nameParts.Length - 1].ToLower();
 
-            if (this.ExtDictionary.ContainsKey(ext) == true)
+            if (nameParts.Length > 1 && this.ExtDictionary.ContainsKey(ext) == true)
             {
                 return this.ExtDictionary[ext];
             }
