@@ -1153,6 +1153,11 @@ namespace WebAxsW
                     Thumbnail_Execute();
                 });
             }
+            else if (!command.InnerCommand.Canceled)
+            {
+                // 失敗しても次を取得（削除等の前の切断で中止した場合は取得しない）
+                Dispatcher.BeginInvoke(() => Thumbnail_Execute());
+            }
         }
 
         // 共有コマンド

@@ -716,6 +716,14 @@ namespace WebAxsW
                     Thumbnail_Execute();
                 });
             }
+            else
+            {
+                // 失敗しても次を取得
+                this.Dispatcher.BeginInvoke(delegate()
+                {
+                    Thumbnail_Execute();
+                });
+            }
         }
 
         // 画像取得前 情報取得準備
