@@ -1762,7 +1762,7 @@ namespace WebAxsW
                 // エンコード判定
                 var readData = new byte[2];
                 var readCount = stream.Read(readData, 0, 2);
-                if (readCount == 2)
+                if (readCount > 0)
                 {
                     Encoding encoding;
                     if ((readData[0] == 0xff && readData[1] == 0xfe)
